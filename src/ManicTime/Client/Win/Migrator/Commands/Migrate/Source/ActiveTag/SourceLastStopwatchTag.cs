@@ -1,0 +1,11 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag
+{
+    /// <summary>
+    /// Last tags and notes used with the stopwatch.
+    /// </summary>
+    public class SourceLastStopwatchTag
+    {
+        public string[] LastTags { get; set; }
+        public string LastNotes { get; set; }
+    }
+}

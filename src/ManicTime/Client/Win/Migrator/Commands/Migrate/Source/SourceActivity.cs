@@ -1,0 +1,52 @@
+using System;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+  #region Nested Type: SourceActivity
+
+  /// <summary>
+  /// Read-only snapshot of one activity row from the source database; TextData holds the raw XML
+  /// read by SourceEntityTextDataHelper.
+  /// </summary>
+  public class SourceActivity
+  {
+    private readonly int _activityId;
+    private readonly string _displayName;
+    private readonly int? _groupId;
+    private readonly int? _groupListId;
+    private readonly DateTimeOffset _startTime;
+    private readonly DateTimeOffset _endTime;
+    private readonly string _textData;
+
+    public int ActivityId { get { return _activityId; } }
+
+    public string DisplayName { get { return _displayName; } }
+
+    public int? GroupId { get { return _groupId; } }
+
+    public int? GroupListId { get { return _groupListId; } }
+
+    public DateTimeOffset StartTime { get { return _startTime; } }
+
+    public DateTimeOffset EndTime { get { return _endTime; } }
+
+    public string TextData { get { return _textData; } }
+
+    /// <summary>
+    /// Start and end times are stored as given; nothing here checks that the end comes after the
+    /// start.
+    /// </summary>
+    public SourceActivity(int activityId, string displayName, int? groupId, int? groupListId, DateTimeOffset startTime, DateTimeOffset endTime, string textData)
+    {
+      _activityId = activityId;
+      _displayName = displayName;
+      _groupId = groupId;
+      _groupListId = groupListId;
+      _startTime = startTime;
+      _endTime = endTime;
+      _textData = textData;
+    }
+  }
+
+  #endregion
+}

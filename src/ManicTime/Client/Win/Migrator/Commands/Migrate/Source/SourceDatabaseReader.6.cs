@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.Threading;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
+using Newtonsoft.Json;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+    public partial class SourceDatabaseReader
+    {
+        /// <summary>
+        /// Iterator method: nothing below runs until the caller starts enumerating, so the
+        /// cancellation check and the database opening happen on the first MoveNext, not at this
+        /// call.
+        /// </summary>
+        public IEnumerable<SourceTimeSheet> GetTimeSheets(CancellationToken cancellationToken)
+        {
+            // Checked once before opening; rows already being read are not interrupted by this
+            // check.
+            cancellationToken.ThrowIfCancellationRequested();
+            // Both resources stay open until enumeration finishes or the enumerator is disposed.
+            using (ConnectionOpener.Open("TimeSheetDatabase.db", null))
+            using (var connection = CreateConnection(cancellationToken))
+            {
+                string selectSql = "SELECT * FROM TimeSheet";
+                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql))
+                {
+                    // The first column holds the whole row as JSON; a null column converts to an
+                    // empty string rather than throwing here.
+                    var newTimeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    yield return newTimeSheet;
+                }
+
+            }
+        }
+
+        public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            using (ConnectionOpener.Open("TagShortcutDatabase.db", null))
+            using (var connection = CreateConnection(cancellationToken))
+            {
+                string selectSql = "SELECT * FROM TagShortcut";
+                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql))
+                {
+                    var newActivity = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    yield return newActivity;
+                }
+
+            }
+        }
+
+        public IEnumerable<SourceTagSourceInstanceDocument> GetTagSourceInstances(CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            using (ConnectionOpener.Open("TagSourceDatabase.db", null))
+            using (var connection = CreateConnection(cancellationToken))
+            {
+                string selectSql1 = "SELECT * FROM TagSourceInstance";
+                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql1))
+                {
+                    // Column 0 is the JSON document, and column 4 holds the level text kept
+                    // outside the JSON.
+                    SourceTagSourceInstanceDocument pp = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    // Applied after deserialization so the stored column value replaces whatever
+                    // the JSON gave.
+                    pp.SetLevelString(Convert.ToString(containHeaderValues[4]));
+                    yield return pp;
+                }
+
+            }
+        }
+    }
+}

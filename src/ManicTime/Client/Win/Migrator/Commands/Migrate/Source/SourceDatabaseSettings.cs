@@ -1,0 +1,29 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+  #region Nested Type: SourceDatabaseSettings
+
+  public class SourceDatabaseSettings
+  {
+    private readonly string _databaseId;
+    private readonly string _instanceName;
+    /// <summary>
+    /// Null means the setting was not known, which is distinct from false.
+    /// </summary>
+    private readonly bool? _isDefaultInstanceName;
+
+    public string DatabaseId { get { return _databaseId; } }
+
+    public string InstanceName { get { return _instanceName; } }
+
+    public bool? IsDefaultInstanceName { get { return _isDefaultInstanceName; } }
+
+    public SourceDatabaseSettings(string databaseId, string instanceName, bool? isDefaultInstanceName)
+    {
+      _databaseId = databaseId;
+      _instanceName = instanceName;
+      _isDefaultInstanceName = isDefaultInstanceName;
+    }
+  }
+
+  #endregion
+}

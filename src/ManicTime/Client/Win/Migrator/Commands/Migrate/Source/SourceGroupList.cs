@@ -1,0 +1,34 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+    /// <summary>
+    /// Immutable group list record. Color is null when the list has no color of its own.
+    /// </summary>
+    public class SourceGroupList
+    {
+        private readonly int groupListId;
+        private readonly bool deleteWhenNotUsed;
+        private readonly int? color;
+        private readonly int[] groupIds;
+
+        public int GroupListId { get => groupListId; }
+        public bool DeleteWhenNotUsed { get => deleteWhenNotUsed; }
+        public int? Color { get => color; }
+        /// <summary>
+        /// GroupIds returns the array it was built with, so changes by a caller show up in this
+        /// record.
+        /// </summary>
+        public int[] GroupIds { get => groupIds; }
+
+        public SourceGroupList(
+            int groupListId,
+            bool deleteWhenNotUsed,
+            int? color,
+            int[] groupIds)
+        {
+            this.groupListId = groupListId;
+            this.deleteWhenNotUsed = deleteWhenNotUsed;
+            this.color = color;
+            this.groupIds = groupIds;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
+{
+    /// <summary>
+    /// Cached tags of one tag source instance. Timestamp is kept as a raw string, not parsed to a
+    /// date.
+    /// </summary>
+    public class SourceTagSourceInstanceCacheDocument
+    {
+        private SourceTagSourceItem[] tags;
+        private string timestamp;
+        private int tagSourceInstanceId;
+
+        public SourceTagSourceItem[] Tags { get => tags; set => tags = value; }
+        public string Timestamp { get => timestamp; set => timestamp = value; }
+        public int TagSourceInstanceId { get => tagSourceInstanceId; set => tagSourceInstanceId = value; }
+    }
+}

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Oblatix.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.StartupServices;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using Shared.Storage;
+using Shared.Storage.Databases;
+using Shared.Storage.Databases.Sql.Timelines;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+
+internal partial class MigrationStartupService : IStartupService
+{
+    private async Task<Tuple<ChangeLog, EntityKeyItem[]>> InternalMigrateAsync(
+        Timeline timeline,
+        IDatabaseTransaction transaction,
+        CancellationToken cancellationToken,
+        int activityCount,
+        int totalActivityCount,
+        SourceTimeline sourceTimeline,
+        Dictionary<int, int> pageIndexes)
+    {
+        var arguments = new MigrationArguments();
+        arguments.Owner = this;
+        arguments.CancellationToken = cancellationToken;
+        arguments.Timeline = timeline;
+        arguments.Transaction = transaction;
+
+        using (ConnectionOpener.Open(StringTable.Get(20710), null))
+        {
+            var context = new MigrationContext();
+            context.Arguments = arguments;
+
+            Log.Info(StringTable.Get(20639), NameHasher.Hash(SchemaNameReader.Read(timeline.TimelineKey)));
+
+            // A timeline with no activities returns null, so the caller gets no change log and no
+            // entity keys.
+            if (activityCount == 0)
+                return null;
+
+            // The child's share of overall progress scales with this timeline's part of all
+            // activities; for example, 250 of 1000 activities gets a quarter of the weight.
+            // Integer division rounds it down.
+            context.Progress = progressReport.CreateChild(activityCount, IntConstants.GetWeight(3) * activityCount / totalActivityCount);
+
+            var changeLog = await targetCoreDatabase
+                .GetChangeLogAsync(transaction, timeline.Id, cancellationToken)
+                .ConfigureAwait(false);
+
+            var changeLogIds = MigrationIdMapFactory.Create();
+            var entityIds = MigrationIdMapFactory.Create();
+            var entityKeys = MigrationIdMapFactory.Create();
+            var entityNames = new Dictionary<int, string>();
+            // Type codes match names without regard to case, but type names use the default
+            // case-sensitive comparer.
+            var typeCodes = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            var typeNames = new Dictionary<string, int>();
+
+            context.ChangeLog = changeLog;
+            context.PendingChanges = new List<Change>();
+            context.EntityKeyItems = new List<EntityKeyItem>();
+            context.PendingCount = 0;
+            context.WrittenCount = 0;
+
+            Action<Change> changeHandler = context.AddChange;
+
+            var oldChanges = CreateTagChanges(
+                SchemaNameReader2.Read(sourceTimeline),
+                timeline.TimelineKey,
+                changeLogIds,
+                entityIds,
+                entityNames,
+                typeCodes,
+                cancellationToken);
+
+            var firstOld = oldChanges.FirstOrDefault();
+            // Sequences are tracked from the first and last changes in list order, while the
+            // version is the maximum across the list, so out-of-order versions still give the
+            // highest.
+            RandomSequence sequenceOfFirst = firstOld == null ? null : firstOld.Sequence;
+            var lastOld = oldChanges.LastOrDefault();
+            RandomSequence sequenceOfLast = lastOld == null ? null : lastOld.Sequence;
+            var maxChangeVersion = oldChanges.Any() ? oldChanges.Max(c => c.Version) : 0;
+            oldChanges.Each(changeHandler);
+
+            var newChanges = CreateNewChanges(
+                SchemaNameReader2.Read(sourceTimeline),
+                sourceTimeline.TimelineId,
+                changeLogIds,
+                sequenceOfLast,
+                maxChangeVersion,
+                cancellationToken);
+
+            if (sequenceOfFirst == null)
+            {
+                var firstNew = newChanges.FirstOrDefault();
+                sequenceOfFirst = firstNew == null ? null : firstNew.Sequence;
+            }
+            var lastNew = newChanges.LastOrDefault();
+            // When there are no new changes, the last sequence from the tag changes is kept.
+            sequenceOfLast = (lastNew == null ? null : lastNew.Sequence) ?? sequenceOfLast;
+
+            // When there are no new changes, the version from the tag changes is kept; it is 0
+            // when both lists are empty.
+            maxChangeVersion = newChanges.Any() ? newChanges.Max(c => c.Version) : maxChangeVersion;
+
+            newChanges.Each(changeHandler);
+
+            var activityScope = ConnectionOpener.Open(StringTable.Get(20614), null);
+            Task writeTask = null;
+            try
+            {
+                using (var activityBatches = sourceDatabaseReader
+                    .GetActivities(sourceTimeline.TimelineId, cancellationToken)
+                    .Batch(IntConstants.Get(17))
+                    .GetEnumerator())
+                {
+                    while (activityBatches.MoveNext())
+                    {
+                        var array = activityBatches.Current;
+                        // The scope opened after the previous batch covers reading the next batch
+                        // from the source, so it is closed once that batch is in hand and reopened
+                        // after the write starts.
+                        activityScope.Dispose();
+                        activityScope = null;
+
+                        using (ConnectionOpener.Open(StringTable.Get(20660), null))
+                        {
+                            var changeList = CreateActivityChanges(
+                                SchemaNameReader2.Read(sourceTimeline),
+                                timeline.TimelineKey,
+                                array,
+                                changeLogIds,
+                                entityIds,
+                                entityKeys,
+                                entityNames,
+                                typeCodes,
+                                typeNames,
+                                pageIndexes,
+                                sequenceOfLast,
+                                maxChangeVersion,
+                                cancellationToken);
+
+                            // The first sequence is taken from activities only when neither tag
+                            // changes nor timeline changes produced any entry.
+                            if (sequenceOfFirst == null)
+                                sequenceOfFirst = ChangeKeyReader.Read(changeList.First());
+                            // Each batch carries the last sequence and highest version forward so
+                            // the next batch continues after them.
+                            sequenceOfLast = ChangeKeyReader.Read(changeList.Last());
+
+                            maxChangeVersion = changeList.Max(c => c.Version);
+                            changeList.Each(changeHandler);
+                        }
+
+                        using (ConnectionOpener.Open(StringTable.Get(20666), null))
+                        {
+                            // Wait for the previous batch's write before starting another, so two
+                            // writes never work on the shared pending list at once.
+                            if (writeTask != null)
+                                await writeTask.ConfigureAwait(false);
+                        }
+
+                        // Start the write of this batch in the background so the next batch can be
+                        // read and built while it runs; only one write is ever in flight, because
+                        // the previous one was awaited just above.
+                        writeTask = Task.Run(context.WriteChangesAsync, cancellationToken);
+                        activityScope = ConnectionOpener.Open(StringTable.Get(20614), null);
+                    }
+                }
+            }
+            finally
+            {
+                // The scope may still be open when the loop ends or an exception leaves it; it is
+                // null only while a batch is being processed.
+                activityScope?.Dispose();
+            }
+
+            using (ConnectionOpener.Open(StringTable.Get(20666), null))
+            {
+                // The last batch's write is still running when the loop ends and must finish
+                // before the final save reads the pending changes.
+                if (writeTask != null)
+                    await writeTask.ConfigureAwait(false);
+            }
+
+            using (ConnectionOpener.Open(StringTable.Get(20723), null))
+            {
+                // Final save with the flag set to true, which flushes whatever the background
+                // writes left pending; the count it returns feeds the sequence increment below.
+                var saved = await SaveChangesAsync(
+                        transaction,
+                        context.PendingChanges,
+                        context.PendingCount,
+                        context.ChangeLog.Schema,
+                        context.ChangeLog.ChangeLog.Id,
+                        true,
+                        cancellationToken)
+                    .ConfigureAwait(false);
+                context.PendingCount = saved.Item1;
+            }
+
+            ProgressReporter.Report(context.Progress, activityCount);
+
+            // The change log range is updated only when at least one change was built; otherwise
+            // the stored log stays as it was.
+            if (sequenceOfFirst != null)
+            {
+                var updatedChangeLog = new SqlChangeLog(
+                    context.ChangeLog.ChangeLog
+                        .WithSequenceRange(sequenceOfFirst, sequenceOfLast, null)
+                        .WithLastChangeId(maxChangeVersion),
+                    context.ChangeLog.Schema);
+
+                context.ChangeLog = await targetCoreDatabase
+                    .UpdateChangeLogAsync(transaction, updatedChangeLog, cancellationToken)
+                    .ConfigureAwait(false);
+            }
+
+            // The sequence is advanced only when the final save reports a positive pending count.
+            if (context.PendingCount > 0)
+            {
+                await targetCoreDatabase
+                    .IncrementSequenceAsync(
+                        transaction,
+                        PasswordStringResolver.Resolve(StringTable.Get(20565), context.ChangeLog.ChangeLog.Id, StringTable.Get(20551)),
+                        context.PendingCount,
+                        cancellationToken)
+                    .ConfigureAwait(false);
+            }
+
+            return Tuple.Create(context.ChangeLog.ChangeLog, context.EntityKeyItems.ToArray());
+        }
+    }
+}

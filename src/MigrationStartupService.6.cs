@@ -1,0 +1,444 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.StartupServices;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Shared.Storage.QuickBooksSettings;
+
+internal partial class MigrationStartupService : IStartupService
+{
+  private partial struct RecentSearchesStateMachine : IAsyncStateMachine
+  {
+    void IAsyncStateMachine.MoveNext()
+    {
+      // State 0 means this call resumes after the write below was suspended; any other value is a
+      // fresh start.
+      int state = this.State;
+      MigrationStartupService owner = this.Owner;
+      try
+      {
+        if (state != 0)
+          this.disposable = ConnectionOpener.duk(StringTable.dar(20958), null);
+        try
+        {
+          if (state != 0)
+          {
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20939)));
+            RecentSearches recentSearches = RecentSearchProvider.eov(owner.sourceDatabaseReader, this.Info, this.CancelToken);
+            // With no recent searches in the old database nothing is written and the step
+            // completes.
+            if (recentSearches != null)
+            {
+              ConfiguredTaskAwaitable.ConfiguredTaskAwaiter currentAwaiter = MigrationStepRunner.eox(owner.recentSearchesDatabase, recentSearches, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              if (!currentAwaiter.IsCompleted)
+              {
+                state = 0;
+                this.State = 0;
+                this.awaiter = currentAwaiter;
+                // Returning here leaves the resource open; the finally block skips disposal
+                // because state is 0.
+                this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable.ConfiguredTaskAwaiter, RecentSearchesStateMachine>(ref currentAwaiter, ref this);
+                return;
+              }
+              currentAwaiter.GetResult();
+            }
+          }
+          else
+          {
+            ConfiguredTaskAwaitable.ConfiguredTaskAwaiter currentAwaiter = this.awaiter;
+            this.awaiter = default(ConfiguredTaskAwaitable.ConfiguredTaskAwaiter);
+            state = -1;
+            this.State = -1;
+            currentAwaiter.GetResult();
+          }
+        }
+        finally
+        {
+          // Disposal runs only when the step is not suspended, so a pending write keeps its
+          // resource.
+          if (state < 0 && this.disposable != null)
+            this.disposable.Dispose();
+        }
+        this.disposable = (IDisposable) null;
+      }
+      catch (Exception ex)
+      {
+        this.State = -2;
+        this.Builder.SetException(ex);
+        return;
+      }
+      this.State = -2;
+      this.Builder.SetResult();
+    }
+
+    [DebuggerHidden]
+    void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+    {
+      this.Builder.SetStateMachine(stateMachine);
+    }
+  }
+
+  [StructLayout(LayoutKind.Auto)]
+  private struct QuickBooksSettingsStateMachine : IAsyncStateMachine
+  {
+    public int State;
+    public AsyncTaskMethodBuilder Builder;
+    public MigrationStartupService Owner;
+    public CancellationToken CancelToken;
+    private IDisposable resource;
+    private ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter taskAwaiter;
+
+    void IAsyncStateMachine.MoveNext()
+    {
+      int state = this.State;
+      MigrationStartupService owner = this.Owner;
+      try
+      {
+        if (state != 0)
+          this.resource = ConnectionOpener.duk(StringTable.dar(20974), null);
+        try
+        {
+          if (state != 0)
+          {
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20871)));
+            QuickBooksSettings quickBooksSettings = QuickBooksSettingsProvider.eoz(owner.sourceDatabaseReader, this.CancelToken);
+            // With no settings found in the old database nothing is written and the step
+            // completes.
+            if ((object) quickBooksSettings != null)
+            {
+              ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter currentAwaiter = QuickBooksSettingsTaskFactory.epb(owner.quickBooksSettingsDatabase, quickBooksSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              if (!currentAwaiter.IsCompleted)
+              {
+                state = 0;
+                this.State = 0;
+                this.taskAwaiter = currentAwaiter;
+                this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter, QuickBooksSettingsStateMachine>(ref currentAwaiter, ref this);
+                return;
+              }
+              currentAwaiter.GetResult();
+            }
+          }
+          else
+          {
+            ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter currentAwaiter = this.taskAwaiter;
+            this.taskAwaiter = default(ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter);
+            state = -1;
+            this.State = -1;
+            currentAwaiter.GetResult();
+          }
+        }
+        finally
+        {
+          // Disposal runs only when not suspended, for the same reason as in the recent-search
+          // step.
+          if (state < 0 && this.resource != null)
+            this.resource.Dispose();
+        }
+        this.resource = (IDisposable) null;
+      }
+      catch (Exception ex)
+      {
+        this.State = -2;
+        this.Builder.SetException(ex);
+        return;
+      }
+      this.State = -2;
+      this.Builder.SetResult();
+    }
+
+    [DebuggerHidden]
+    void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+    {
+      this.Builder.SetStateMachine(stateMachine);
+    }
+  }
+
+  [StructLayout(LayoutKind.Auto)]
+  private struct CommitStateMachine : IAsyncStateMachine
+  {
+    public int State;
+    public AsyncTaskMethodBuilder Builder;
+    public MigrationStartupService Owner;
+    public MigrationInfo Info;
+    public CancellationToken CancelToken;
+    private IDisposable resource;
+    private ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter taskAwaiter;
+
+    void IAsyncStateMachine.MoveNext()
+    {
+      int state = this.State;
+      MigrationStartupService owner = this.Owner;
+      try
+      {
+        if (state != 0)
+          this.resource = ConnectionOpener.duk(StringTable.dar(20902), null);
+        try
+        {
+          ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter currentAwaiter;
+          if (state != 0)
+          {
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20821)));
+            // Settings start from defaults and are passed by reference through four steps, so each
+            // sees the changes of those before it; changing the order can change what is saved.
+            DynamicSettings dynamicSettings = DynamicSettingsDefaults.dig();
+            DynamicSettingsApplyWithBundle.epl(owner, this.Info, ref dynamicSettings, this.CancelToken);
+            DynamicSettingsApplyThird.epn(owner, ref dynamicSettings, this.CancelToken);
+            DynamicSettingsApplyFirst.epp(owner, ref dynamicSettings, this.CancelToken);
+            DynamicSettingsApplySecond.epr(owner, ref dynamicSettings, this.CancelToken);
+            // The combined settings are saved once, after all four steps have run.
+            currentAwaiter = DynamicTaskFactory.ept(owner.settingsDatabase, dynamicSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+            if (!currentAwaiter.IsCompleted)
+            {
+              state = 0;
+              this.State = 0;
+              this.taskAwaiter = currentAwaiter;
+              this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter, CommitStateMachine>(ref currentAwaiter, ref this);
+              return;
+            }
+          }
+          else
+          {
+            currentAwaiter = this.taskAwaiter;
+            this.taskAwaiter = default(ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter);
+            state = -1;
+            this.State = -1;
+          }
+          // Both the immediate and the resumed path reach this call, so a failed save surfaces as
+          // the exception of the whole step.
+          currentAwaiter.GetResult();
+        }
+        finally
+        {
+          // The resource is released only when the step ends, not while suspended at the save.
+          if (state < 0 && this.resource != null)
+            this.resource.Dispose();
+        }
+        this.resource = (IDisposable) null;
+      }
+      catch (Exception ex)
+      {
+        this.State = -2;
+        this.Builder.SetException(ex);
+        return;
+      }
+      this.State = -2;
+      this.Builder.SetResult();
+    }
+
+    [DebuggerHidden]
+    void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+    {
+      this.Builder.SetStateMachine(stateMachine);
+    }
+  }
+
+  [StructLayout(LayoutKind.Auto)]
+  private struct TagSourceStateMachine : IAsyncStateMachine
+  {
+    public int State;
+    public AsyncTaskMethodBuilder Builder;
+    public MigrationStartupService Owner;
+    public MigrationInfo Info;
+    public CancellationToken CancelToken;
+    private IDisposable resource;
+    private Dictionary<int, int> idMap;
+    private Tuple<int, TagSourceInstanceDocument>[] documents;
+    private int documentIndex;
+    private int tagId;
+    private ConfiguredTaskAwaitable<TagSourceInstanceDocument>.ConfiguredTaskAwaiter documentAwaiter;
+    private TagCombinationListDto[] combinations;
+    private ConfiguredTaskAwaitable<TagCombinationListDto>.ConfiguredTaskAwaiter combinationAwaiter;
+
+    void IAsyncStateMachine.MoveNext()
+    {
+      int state = this.State;
+      MigrationStartupService owner = this.Owner;
+      try
+      {
+        // The resource is opened only on the first run; on resume from either await (state 0 or 1)
+        // it is already held.
+        if (state != 0 && state != 1)
+          this.resource = ConnectionOpener.duk(StringTable.dar(20803), null);
+        try
+        {
+          if (state != 1)
+          {
+            if (state != 0)
+            {
+              ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20848)));
+              Tuple<int, TagSourceInstanceDocument>[] loadedDocuments = DocumentListLoader.eqd(owner.sourceDatabaseReader, this.Info, this.CancelToken);
+              // The map starts empty and is filled one entry per saved tag source document.
+              this.idMap = MigrationIdMapFactory.egq();
+              this.documents = loadedDocuments;
+              this.documentIndex = 0;
+            }
+            // The loop test also admits state 0 so that, on resuming after a suspended save, the
+            // body runs once more to collect that result, even though the index check alone would
+            // still hold.
+            while (state == 0 || this.documentIndex < this.documents.Length)
+            {
+              ConfiguredTaskAwaitable<TagSourceInstanceDocument>.ConfiguredTaskAwaiter currentDocumentAwaiter;
+              if (state == 0)
+              {
+                currentDocumentAwaiter = this.documentAwaiter;
+                this.documentAwaiter = default(ConfiguredTaskAwaitable<TagSourceInstanceDocument>.ConfiguredTaskAwaiter);
+                state = -1;
+                this.State = -1;
+              }
+              else
+              {
+                Tuple<int, TagSourceInstanceDocument> entry = this.documents[this.documentIndex];
+                this.tagId = TagDocumentIdExtractor.eqf(entry);
+                TagSourceInstanceDocument sourceInstanceDocument = TagDocumentExtractor.eqh(entry);
+                // Documents are saved one at a time, in array order, each awaited before the next
+                // is read.
+                currentDocumentAwaiter = TagSourceInstanceReader.eqj(owner.tagSourceInstanceDatabase, sourceInstanceDocument, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+                if (!currentDocumentAwaiter.IsCompleted)
+                {
+                  state = 0;
+                  this.State = 0;
+                  this.documentAwaiter = currentDocumentAwaiter;
+                  this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<TagSourceInstanceDocument>.ConfiguredTaskAwaiter, TagSourceStateMachine>(ref currentDocumentAwaiter, ref this);
+                  return;
+                }
+              }
+              TagSourceInstanceDocument savedDocument = currentDocumentAwaiter.GetResult();
+              // The old tag id read before the save is mapped to the id from the saved document.
+              // Every document must be saved and mapped before combinations are loaded, because
+              // the combination loader reads this map.
+              ChangeValueWriter.dzy(this.idMap, this.tagId, TagIdConverter.eqt(savedDocument));
+              this.documentIndex += 1;
+            }
+            this.documents = null;
+            // Combinations are built only after the loop above, so any old tag id they name can be
+            // looked up in the finished map.
+            TagCombinationListDto[] loadedCombinations = TagCombinationLoader.eqv(owner.sourceDatabaseReader, this.idMap, this.CancelToken);
+            this.combinations = loadedCombinations;
+            // The same index field is reused for the combination loop; it must be reset here or
+            // combinations would start where the document count ended.
+            this.documentIndex = 0;
+          }
+          // As with documents, state 1 lets a resumed run re-enter the body to read the result of
+          // the suspended write.
+          while (state == 1 || this.documentIndex < this.combinations.Length)
+          {
+            ConfiguredTaskAwaitable<TagCombinationListDto>.ConfiguredTaskAwaiter currentCombinationAwaiter;
+            if (state == 1)
+            {
+              currentCombinationAwaiter = this.combinationAwaiter;
+              this.combinationAwaiter = default(ConfiguredTaskAwaitable<TagCombinationListDto>.ConfiguredTaskAwaiter);
+              state = -1;
+              this.State = -1;
+            }
+            else
+            {
+              TagCombinationListDto tagCombinationListDto = this.combinations[this.documentIndex];
+              currentCombinationAwaiter = TagDocumentTaskFactory.eqx(owner.tagCombinationListDatabase, tagCombinationListDto, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              if (!currentCombinationAwaiter.IsCompleted)
+              {
+                state = 1;
+                this.State = 1;
+                this.combinationAwaiter = currentCombinationAwaiter;
+                this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<TagCombinationListDto>.ConfiguredTaskAwaiter, TagSourceStateMachine>(ref currentCombinationAwaiter, ref this);
+                return;
+              }
+            }
+            currentCombinationAwaiter.GetResult();
+            this.documentIndex += 1;
+          }
+          // Both arrays and the map are dropped only after all writes finish, since a suspension
+          // part way through still needs them on resume.
+          this.combinations = null;
+          this.idMap = (Dictionary<int, int>) null;
+        }
+        finally
+        {
+          // The resource stays open while the method is suspended (state 0 or 1) and is disposed
+          // only once it is running to an end or failing (state below zero), so it spans every
+          // await.
+          if (state < 0 && this.resource != null)
+            this.resource.Dispose();
+        }
+        this.resource = (IDisposable) null;
+      }
+      catch (Exception ex)
+      {
+        this.State = -2;
+        this.Builder.SetException(ex);
+        return;
+      }
+      this.State = -2;
+      this.Builder.SetResult();
+    }
+
+    [DebuggerHidden]
+    void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+    {
+      this.Builder.SetStateMachine(stateMachine);
+    }
+  }
+
+  internal sealed class KnownIdChecker
+  {
+    public Dictionary<int, int> KnownIds;
+
+    internal bool ContainsId(int a)
+    {
+      return !this.KnownIds.ContainsKey(a);
+    }
+  }
+
+  internal sealed class SourceFolderFinder
+  {
+    public Dictionary<int, SourceFolder> FoldersById;
+    public Func<string, SourceFolder> FolderSelector;
+
+    /// <summary>
+    /// Returns true when every folder matches; with no folders at all it also returns true.
+    /// </summary>
+    internal bool AllFoldersMatch(string a)
+    {
+      FolderNameMatcher matcher = new FolderNameMatcher();
+      matcher.Name = a;
+      return this.FoldersById.Values.All<SourceFolder>(new Func<SourceFolder, bool>(matcher.MatchesName));
+    }
+
+    /// <summary>
+    /// Returns the first matching folder; First throws InvalidOperationException when none match.
+    /// </summary>
+    internal SourceFolder FindFolder(string a)
+    {
+      FolderNameFilter filter = new FolderNameFilter();
+      filter.Name = a;
+      return this.FoldersById.Values.First<SourceFolder>(new Func<SourceFolder, bool>(filter.MatchesFilter));
+    }
+  }
+
+  internal sealed class FolderNameMatcher
+  {
+    public string Name;
+
+    internal bool MatchesName(SourceFolder a) => NameEqualityComparer.eea(SourceFolderNameProvider.ern(a), this.Name);
+  }
+
+  internal sealed class FolderNameFilter
+  {
+    public string Name;
+
+    internal bool MatchesFilter(SourceFolder a) => EqualityHelper.dww(SourceFolderNameProvider.ern(a), this.Name);
+  }
+
+  internal sealed partial class SourceGroupLookup
+  {
+    public Dictionary<int, SourceGroup> GroupsById;
+    public Func<string, SourceGroup> GroupSelector;
+  }
+}

@@ -1,0 +1,29 @@
+using System.Linq;
+using System.Threading;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+
+
+/// <summary>
+/// Copies each source tag shortcut field by field into the target shape.
+/// </summary>
+class TagShortcutMigrator
+{
+    public static TagShortcut[] ConvertTagShortcuts(
+        SourceDatabaseReader sourceDatabaseReader,
+        CancellationToken cancellationToken)
+    {
+        // The source is read in full and materialised, so cancellation only takes effect inside
+        // ReadTagShortcuts.
+        return sourceDatabaseReader
+            .ReadTagShortcuts(cancellationToken)
+            .Select(shortcut => new TagShortcut
+            {
+                Tags = shortcut.Tags,
+                Notes = shortcut.Notes,
+                Key = shortcut.Key
+            })
+            .ToArray();
+    }
+}
