@@ -25,6 +25,7 @@ internal class Program
             // Setting Cancel keeps the process alive after Ctrl+C, so the migration can stop
             // through the token and still return its code.
             eventArgs.Cancel = true;
+            cancelKeyPressed = true;
             cancellationTokenSource.Cancel();
         };
 
@@ -65,14 +66,13 @@ internal class Program
         }
     }
 
-    static Assembly ResolveCurrentDomainAssemblyResolve()
+    internal static Assembly ResolveCurrentDomainAssemblyResolve()
     {
-        // Both segments start with a backslash, so the combined path is rooted, not relative to
-        // the working directory.
-        const string folder = @"\Plugins\Database";
-        const string targetFramework = @"\net6.0";
+        // The plug-in folder lies under the application's base directory.
+        const string folder = @"Plugins\Database";
+        const string targetFramework = @"net6.0";
 
-        var path1 = PathCombiner.dgq(folder, targetFramework);
+        var path1 = PathCombiner.dgq(PathCombiner.dgq(AppDomainProvider.dfe().BaseDirectory, folder), targetFramework);
         var name = "Autofac";
 
         var file = FileInfoFactory.dgu(PathCombiner.dgq(path1, Formatter.dgs("{0}.dll", name)));
@@ -80,9 +80,6 @@ internal class Program
         // A missing DLL throws and is reported by the resolve handler's catch block.
         if (!FileExistenceChecker.dgw(file))
             throw FileNotFoundExceptionFactory.dha(FileInfoPathReader.dgy(file));
-
-        if (DirectoryChecker.dhc(FileInfoPathReader.dgy(file)))
-            DirectoryCreator.dhe(FileInfoPathReader.dgy(file));
 
         return AssemblyFileLoader.dhg(FileInfoPathReader.dgy(file));
     }

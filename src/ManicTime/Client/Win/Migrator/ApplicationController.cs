@@ -39,9 +39,6 @@ namespace ManicTime.Client.Win.Migrator
             else
             {
                 Logger.Debug($"Running command: {this.commandLineParserResult.CommandType}");
-                // Any command other than help returns 1 here, without starting or stopping
-                // services.
-                return exitCode;
             }
 
             try

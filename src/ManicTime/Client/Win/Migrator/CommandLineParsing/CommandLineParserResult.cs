@@ -13,6 +13,19 @@ namespace ManicTime.Client.Win.Migrator.CommandLineParsing
         public string Command { get { return command; } }
         public IReadOnlyDictionary<string, string> Parameters { get { return parameters; } }
 
+        /// <summary>
+        /// The command "migrate" runs the migration; any other command shows the help.
+        /// </summary>
+        public System.Type CommandType
+        {
+            get
+            {
+                return string.Equals(command, "migrate", System.StringComparison.OrdinalIgnoreCase)
+                    ? typeof(Commands.Migrate.MigrateCommand)
+                    : typeof(HelpCommand);
+            }
+        }
+
         public CommandLineParserResult(string command, IReadOnlyDictionary<string, string> parameters)
         {
             this.command = command;

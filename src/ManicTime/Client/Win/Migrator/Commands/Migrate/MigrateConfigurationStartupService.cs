@@ -2,9 +2,9 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage.Sqlite;
 
@@ -78,15 +78,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
             using (OperationScope.Begin("Copying source database", null))
             {
                 // Progress is sized by the source file length in bytes and scaled to 100 steps.
-                var progress = _progressReport.CreateProgress(new FileInfo(_sourceDbPath).Length, 100);
+                var progress = _progressReport.GetReporter(new FileInfo(_sourceDbPath).Length, 100);
 
-                if (!Directory.Exists(settingsSnapshot.DatabaseDirectory))
+                if (!Directory.Exists(Path.GetDirectoryName(_sourceCopyPath)))
                 {
-                    Directory.CreateDirectory(settingsSnapshot.DatabaseDirectory);
+                    Directory.CreateDirectory(Path.GetDirectoryName(_sourceCopyPath));
                 }
 
                 // Overwrites any earlier copy so a rerun starts from a fresh snapshot.
-                await FileCopier.CopyAsync(_sourceDbPath, _sourceCopyPath, true, progress, cancellationToken).ConfigureAwait(false);
+                await Infrastructure.FileHelper.CopyAsync(_sourceDbPath, _sourceCopyPath, true, progress, cancellationToken).ConfigureAwait(false);
             }
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -120,7 +120,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         public Task StopAsync(CancellationToken cancellationToken)
         {
             // Finalizing runs only on success; the progress report is finished in either case.
-            if (MigrationResult.IsSuccessful)
+            if (MigrationResult.Completed)
             {
                 var settingsSnapshot = _appSettings.CreateSnapshot();
                 MigratorConsoleWriter.Write(new ConsoleEntry.Info("Finalizing migration"));
@@ -139,7 +139,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
                 MigratorConsoleWriter.Write(new ConsoleEntry.Info("Migration finished"));
             }
 
-            _progressReport.Finish();
+            _progressReport.ReportCompleted();
 
             return Task.FromResult(true);
         }

@@ -20,6 +20,8 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting
             }
 
             public string Message { get; }
+
+            public override string ToString() => Message;
         }
 
         public class Error : ConsoleEntry
@@ -30,6 +32,8 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting
             }
 
             public string Message { get; }
+
+            public override string ToString() => Message;
         }
 
         public class Progress : ConsoleEntry
@@ -40,20 +44,45 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting
             }
 
             public int Value { get; }
+
+            public override string ToString() => $"{Value}%";
+        }
+
+        /// <summary>
+        /// Rewrites the current line on a terminal, so a progress line replaces the one before it;
+        /// redirected output gets one line each.
+        /// </summary>
+        public static void ReplaceOrWriteLine(string line)
+        {
+            lock (MigratorConsoleWriter.Lock)
+            {
+                if (Console.IsOutputRedirected)
+                {
+                    Console.WriteLine(line);
+                    return;
+                }
+
+                Console.Write("\r" + line);
+                MigratorConsoleWriter.LineOpen = true;
+            }
         }
     }
 
     public static class MigratorConsoleWriter
     {
-        private static readonly object Lock = new object();
+        internal static readonly object Lock = new object();
+
+        internal static bool LineOpen;
 
         public static void Write(ConsoleEntry entry)
         {
             lock (Lock)
             {
-                // The lock keeps lines from concurrent writers whole. The entry text comes from
-                // ToString, which these types do not override, so only the type name is
-                // informative.
+                // The lock keeps lines from concurrent writers whole. A progress line left open is
+                // ended first, so the entry starts on a line of its own.
+                if (LineOpen)
+                    Console.WriteLine();
+                LineOpen = false;
                 Console.WriteLine($"{DateTime.UtcNow:F} {entry.GetType().Name}:  {entry}");
             }
         }

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Oblatix.ManicTime.Shared.Helpers
+{
+    public static class EnumerableExtensions
+    {
+        public static void Each<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (var item in items)
+                action(item);
+        }
+    }
+}
