@@ -1,11 +1,12 @@
 using System;
 using System.Diagnostics;
+using Oblatix.ManicTime.Shared.Logging;
 
 namespace ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting
 {
     /// <summary>
-    /// A named step of the run: its name is written when it begins and, with the profiler on, its
-    /// duration when it ends.
+    /// A named step of the run. Its begin and end go to the log; with the profiler on, its duration
+    /// is also written to the console when it ends.
     /// </summary>
     public sealed class OperationScope : IDisposable
     {
@@ -21,12 +22,13 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting
 
         public static IDisposable Begin(string name, object state)
         {
-            MigratorConsoleWriter.Write(new ConsoleEntry.Info(name));
+            Logger.Debug("Begin: " + name);
             return new OperationScope(name);
         }
 
         public void Dispose()
         {
+            Logger.Debug($"End: {name} ({stopwatch.Elapsed})");
             if (Profiler)
                 MigratorConsoleWriter.Write(new ConsoleEntry.Info($"{name}: {stopwatch.Elapsed}"));
         }
