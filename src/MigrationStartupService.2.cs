@@ -19,7 +19,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (ConsoleEntry.Start("Adding user settings"))
         {
-            var usersCount = sourceDatabaseReader.CountUsers("Restoring users", cancellationToken);
+            var usersCount = sourceDatabaseReader.GetSequenceValue("Restoring users", cancellationToken);
 
             // A null or zero count leaves the settings unchanged, so no "UsersCount" entry is
             // written for an empty source.
@@ -34,7 +34,7 @@ internal partial class MigrationStartupService : IStartupService
 
         using (ConsoleEntry.Start("Restore additional data"))
         {
-            var serverSettings = sourceDatabaseReader.ReadServerSettings(auxiliaryService, info, cancellationToken);
+            var serverSettings = ServerSettingsMigration.MigrateServers(sourceDatabaseReader, auxiliaryService, info, cancellationToken);
 
             sourceServers = serverSettings.Item2;
 
@@ -85,7 +85,7 @@ internal partial class MigrationStartupService : IStartupService
                 };
 
                 // ToDictionary throws if two folders share an Id.
-                var countedFolders = sourceDatabaseReader.ReadTimelineFolders(keys, cancellationToken).ToDictionary(f => f.Id);
+                var countedFolders = sourceDatabaseReader.GetFolders(keys, cancellationToken).ToDictionary(f => f.Id);
                 // These are the keys with no matching folder. The check must come before the loop
                 // below, whose First call would otherwise throw on a missing key.
                 var displayKeys = keys
@@ -118,7 +118,7 @@ internal partial class MigrationStartupService : IStartupService
                     ComputerUsageKeys.PowerOff,
                 };
 
-                var countedGroupIds = sourceDatabaseReader.ReadTimelineGroups(keys, cancellationToken).ToDictionary(g => g.Id);
+                var countedGroupIds = sourceDatabaseReader.GetGroups(keys, cancellationToken).ToDictionary(g => g.Id);
                 var displayKeys = keys
                     .Where(key => countedGroupIds.Values.All(g => g.Key != key))
                     .Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
@@ -147,7 +147,7 @@ internal partial class MigrationStartupService : IStartupService
                 if (folderIds.Any())
                 {
                     // Add the computer usage folders required for reading these folders.
-                    folderMap.AddRange(sourceDatabaseReader.ReadFolders(folderIds, cancellationToken).ToDictionary(f => f.Id));
+                    folderMap.AddRange(sourceDatabaseReader.GetFolders(folderIds, cancellationToken).ToDictionary(f => f.Id));
                 }
 
                 foreach (var group in keys.Select(key => countedGroupIds.Values.First(g => g.Key == key)))
@@ -180,7 +180,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (ConsoleEntry.Start("Reading folders"))
         {
-            var folders = sourceDatabaseReader.ReadFolders(migratorHash, cancellationToken).ToArray();
+            var folders = sourceDatabaseReader.GetFolders(migratorHash, cancellationToken).ToArray();
             var folderIds = folders
                 .Select(f => f.Id)
                 .Distinct()

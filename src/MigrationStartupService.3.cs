@@ -49,7 +49,7 @@ partial class MigrationStartupService : IStartupService
 
     if (groupListIds.Any())
     {
-      SourceGroupList.Select(sourceDatabaseReader, groupListIds, cancellationToken).Each(x => groupLists[x.Id] = x);
+      sourceDatabaseReader.GetGroupLists(groupListIds, cancellationToken).Each(x => groupLists[x.Id] = x);
 
       var missingGroupListIds = groupListIds.Where(x => !groupLists.ContainsKey(x)).ToArray();
 
@@ -75,7 +75,7 @@ partial class MigrationStartupService : IStartupService
 
     if (groupIds.Any())
     {
-      SourceGroup.Select(sourceDatabaseReader, groupIds, cancellationToken).Each(x => groups[x.Id] = x);
+      sourceDatabaseReader.GetGroups(groupIds, cancellationToken).Each(x => groups[x.Id] = x);
 
       var missingGroupIds = groupIds.Where(x => !groups.ContainsKey(x)).ToArray();
 
@@ -99,7 +99,7 @@ partial class MigrationStartupService : IStartupService
 
     if (folderIds.Any())
     {
-      SourceFolder.Select(sourceDatabaseReader, folderIds, cancellationToken).Each(x => folders[x.Id] = x);
+      sourceDatabaseReader.GetFolders(folderIds, cancellationToken).Each(x => folders[x.Id] = x);
 
       var missingFolderIds = folderIds.Where(x => !folders.ContainsKey(x)).ToArray();
 

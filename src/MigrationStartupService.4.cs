@@ -40,7 +40,7 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		using (new ConsoleEntry(StringTable.Get(21495), null))
 		{
-			var databaseSettings = sourceDatabaseReader.ReadDatabaseSettings(cancellationToken);
+			var databaseSettings = sourceDatabaseReader.GetDatabaseSettings(cancellationToken);
 			// With no source settings, nothing is written to the global app settings or the target
 			// database.
 			if (databaseSettings == null)

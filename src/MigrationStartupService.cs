@@ -84,7 +84,7 @@ internal partial class MigrationStartupService : IStartupService
         this.auxiliaryService = auxiliaryService;
         // The reader is built here rather than injected because it needs the source folder and
         // working directory from this run's configuration.
-        sourceDatabaseReader = new SourceDatabaseReader(configuration.SourceFolder, configuration.WorkingDirectory);
+        sourceDatabaseReader = new SourceDatabaseReader(configuration.SourceDatabasePath, configuration.DatabasePassword);
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (CustomTrace.Measure("MigrateService.MigrateTagShortcuts"))
         {
-            var tagShortcuts = sourceDatabaseReader.ReadTagShortcuts(cancellationToken);
+            var tagShortcuts = TagShortcutMigrator.ConvertTagShortcuts(sourceDatabaseReader, cancellationToken);
             // An empty list leaves the settings as they were, so any tag shortcuts already present
             // in the target are kept rather than overwritten with nothing.
             if (!tagShortcuts.Any()) return;
@@ -112,7 +112,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (CustomTrace.Measure("MigrateService.MigratePinnedTags"))
         {
-            var pinnedTags = sourceDatabaseReader.ReadPinnedTags(cancellationToken);
+            var pinnedTags = sourceDatabaseReader.GetPinnedTags(cancellationToken);
             // Only null is skipped here, so an empty result is still written and replaces any
             // pinned tags already stored. This differs from the tag shortcuts, which skip an empty
             // list.

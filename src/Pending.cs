@@ -35,12 +35,4 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
     public class TagSourceInstanceDatabase { }
     public class TagCombinationListDatabase { }
 }
-namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
-{
-    public class SourceDatabaseReader
-    {
-        public SourceDatabaseReader(string path, string password) { }
-        public void AssertPassword(System.Threading.CancellationToken c) { }
-    }
-}
 internal class MigrationStartupService : Shared.Storage.StorageConfigurationService { }

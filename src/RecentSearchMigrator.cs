@@ -13,7 +13,7 @@ internal class RecentSearchMigrator
 		MigrationInfo migrationInfo,
 		CancellationToken cancellationToken)
 	{
-		var sourceRecentSearches = sourceDb.ReadRecentSearches(cancellationToken);
+		var sourceRecentSearches = sourceDb.GetRecentSearches(cancellationToken);
 		// Null here means there is nothing to migrate, so the caller gets null rather than an
 		// empty list.
 		if (sourceRecentSearches == null)

@@ -10,10 +10,10 @@ internal static partial class ServerSettingsMigration
 {
 	public static Tuple<int?, SettingsServerDto[]> MigrateServers(SourceDatabaseReader sourceDb, IMigratorService migratorService, MigrationInfo migrationInfo, CancellationToken cancellationToken)
 	{
-		var servers = sourceDb.ReadServers(cancellationToken).ToArray();
-		var allDocuments = sourceDb.ReadServerDocuments(cancellationToken).ToArray();
-		var allShares = sourceDb.ReadTimelineShares(cancellationToken).ToArray();
-		var allTimelines = sourceDb.ReadTimelines(cancellationToken);
+		var servers = sourceDb.GetServers(cancellationToken).ToArray();
+		var allDocuments = sourceDb.GetServerDocuments(cancellationToken).ToArray();
+		var allShares = sourceDb.GetTimelineShares(cancellationToken).ToArray();
+		var allTimelines = sourceDb.GetTimelines(cancellationToken);
 
 		// With no servers there is no main server, so the main id is null and the array is empty.
 		if (!servers.Any())

@@ -15,9 +15,9 @@ class TagShortcutMigrator
         CancellationToken cancellationToken)
     {
         // The source is read in full and materialised, so cancellation only takes effect inside
-        // ReadTagShortcuts.
+        // GetTagShortcuts.
         return sourceDatabaseReader
-            .ReadTagShortcuts(cancellationToken)
+            .GetTagShortcuts(cancellationToken)
             .Select(shortcut => new TagShortcut
             {
                 Tags = shortcut.Tags,

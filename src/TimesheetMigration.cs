@@ -19,7 +19,7 @@ static class TimesheetMigration
         CancellationToken cancellationToken)
     {
         return sourceDatabaseReader
-            .ReadTimeSheets(cancellationToken)
+            .GetTimeSheets(cancellationToken)
             .Select(sourceTimeSheet => CreateTimeSheet(sourceTimeSheet, migrationInfo))
             .ToArray();
     }

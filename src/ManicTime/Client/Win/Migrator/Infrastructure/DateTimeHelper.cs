@@ -12,6 +12,14 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         /// </summary>
         private const string Iso8601Format = "yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK";
 
+        /// <summary>
+        /// A date and time value as the database gives it, a DateTime or its invariant text.
+        /// </summary>
+        public static DateTime FromDatabaseDateTime(object value)
+        {
+            return Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static DateTime GetMinTime(DateTime time1, DateTime time2)
         {
             return time1 < time2

@@ -10,12 +10,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
   /// </summary>
   public class SourceActivity
   {
-    private readonly int _activityId;
+    private int _activityId;
     private readonly string _displayName;
     private readonly int? _groupId;
     private readonly int? _groupListId;
-    private readonly DateTimeOffset _startTime;
-    private readonly DateTimeOffset _endTime;
+    private DateTimeOffset _startTime;
+    private DateTimeOffset _endTime;
     private readonly string _textData;
 
     public int ActivityId { get { return _activityId; } }
@@ -26,11 +26,20 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
     public int? GroupListId { get { return _groupListId; } }
 
-    public DateTimeOffset StartTime { get { return _startTime; } }
+    public DateTimeOffset StartTime { get { return _startTime; } private set { _startTime = value; } }
 
-    public DateTimeOffset EndTime { get { return _endTime; } }
+    public DateTimeOffset EndTime { get { return _endTime; } private set { _endTime = value; } }
 
     public string TextData { get { return _textData; } }
+
+    public int Id { get { return _activityId; } private set { _activityId = value; } }
+
+    /// <summary>
+    /// Used by Dapper, which fills the record from the reader's columns.
+    /// </summary>
+    private SourceActivity()
+    {
+    }
 
     /// <summary>
     /// Start and end times are stored as given; nothing here checks that the end comes after the

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Infrastructure.Extensions;
+using Oblatix.ManicTime.Shared.Database;
+using Dapper;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport;
@@ -11,7 +11,6 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Tag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
-using ManicTime.Client.Win.Migrator.Infrastructure.Exceptions;
 using Newtonsoft.Json;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
@@ -24,7 +23,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public SourceLastPomodoroTag GetLastPomodoroTag(CancellationToken cancellationToken)
         {
-            using var _ = ConsoleEntry.Donw(ConsoleMessageType.LoadSourceData);
+            using var _ = OperationScope.Begin("LoadSourceData", null);
 
             const string SQL = @"
 SELECT
@@ -55,7 +54,7 @@ ORDER BY
 
         public SourceRecentSearches GetRecentSearches(CancellationToken cancellationToken)
         {
-            using var _ = ConsoleEntry.Donw(ConsoleMessageType.LoadSourceData);
+            using var _ = OperationScope.Begin("LoadSourceData", null);
             const string SQL = @"
 SELECT
   v.Cache
@@ -83,7 +82,7 @@ WHERE
 
         public SourceQuickBooksExportSettings GetQuickBooksExportSettings(CancellationToken cancellationToken)
         {
-            using var _ = ConsoleEntry.Donw(ConsoleMessageType.LoadSourceData);
+            using var _ = OperationScope.Begin("LoadSourceData", null);
 
             const string SQL = @"
 SELECT
@@ -204,7 +203,7 @@ FROM
         /// Reads AuthCookie in a separate query from GetServers; with no ORDER BY, row order is not
         /// guaranteed to match that query.
         /// </summary>
-        public IEnumerable<SourceServerDocument> GetServerDocuments(CancellationToken cancellationToken)
+        public IEnumerable<SourceServerDocument> GetServerAuthCookies(CancellationToken cancellationToken)
         {
             const string SQL = @"
 SELECT
@@ -282,7 +281,7 @@ WHERE
         /// </summary>
         public int? GetSequenceValue(string sequenceName, CancellationToken cancellationToken)
         {
-            using var _ = ConsoleEntry.Donw(ConsoleMessageType.LoadSourceData);
+            using var _ = OperationScope.Begin("LoadSourceData", null);
 
             const string SQL = @"
 SELECT
@@ -298,7 +297,7 @@ WHERE
 
             // The name goes in as a parameter, so any sequence name is safe to pass without
             // quoting.
-            return connection.ExecuteScalar<int?>(SQL, new KeyValuePair<string, object>("name", sequenceName));
+            return connection.ExecuteScalar<int?>(SQL, new { name = sequenceName });
         }
 
         /// <summary>
@@ -307,7 +306,7 @@ WHERE
         /// </summary>
         private SqlCeConnection OpenConnection(CancellationToken cancellationToken)
         {
-            using var _ = ConsoleEntry.Donw(ConsoleMessageType.InitializeSourceDatabase);
+            using var _ = OperationScope.Begin("InitializeSourceDatabase", null);
 
             // Checked before opening, so a cancelled token never causes a database file to be
             // opened.

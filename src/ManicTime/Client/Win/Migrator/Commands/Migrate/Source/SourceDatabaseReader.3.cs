@@ -5,6 +5,10 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using ManicTime.Client.Win.Migrator.Infrastructure;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
+using Oblatix.ManicTime.Shared.Database;
+using Oblatix.ManicTime.Shared.Helpers;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -90,17 +94,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             // -1 while acquiring, so if opening the connection throws, Dispose
                             // sees nothing to release.
                             this.state = -1;
-                            this.connection = SingletonHolder488.gnd(this.Reader, this.cancelToken);
+                            this.connection = this.Reader.OpenConnection(this.cancelToken);
                             // Set straight after the connection exists, so a cancellation on the
                             // next line still makes Dispose close it.
                             this.state = -3;
                             this.cancelToken.ThrowIfCancellationRequested();
-                            string commandText = Formatter.dgs(StringTable.dar(16972), ConsoleWriter.dfu(StringTable.dar(17348), (object)this.activityId));
-                            this.openedResource = ConnectionOpener.duk(StringTable.dar(17070), null);
+                            string commandText = string.Concat(StringTable.Get(16972), string.Format(StringTable.Get(17348), (object)this.activityId));
+                            this.openedResource = OperationScope.Begin(StringTable.Get(17070), null);
                             // Set after the resource is obtained so Dispose covers it from here
                             // on.
                             this.state = -4;
-                            this.rows = SingletonHolder516.gph(this.connection, commandText, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+                            this.rows = this.connection.ExecuteQuery(commandText).GetEnumerator();
                             this.state = -5;
                             break;
                         // State 1 means a row was returned last time; switch back to -5 so a throw
@@ -126,14 +130,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         this.openedResource = null;
                         // Checked per row, so a long read stops between rows when cancelled.
                         this.cancelToken.ThrowIfCancellationRequested();
-                        this.current = SingletonHolder572.gtp(
-                            SingletonHolder519.gpn(row[0]),
-                            SingletonHolder520.gpp(row[1], null),
-                            SingletonHolder550.grx(row[2]),
-                            SingletonHolder550.grx(row[IntConstants.dau(6)]),
-                            SingletonHolder571.gtn(SingletonHolder570.gtl(row[IntConstants.dau(15)]), SingletonHolder570.gtl(row[IntConstants.dau(14)])),
-                            SingletonHolder571.gtn(SingletonHolder570.gtl(row[6]), SingletonHolder570.gtl(row[7])),
-                            SingletonHolder520.gpp(row[IntConstants.dau(34)], null));
+                        this.current = new SourceActivity(
+                            Convert.ToInt32(row[0]),
+                            Convert.ToString(row[1], null),
+                            row[2].ToInt32OrNull(),
+                            row[IntConstants.Get(6)].ToInt32OrNull(),
+                            DateTimeHelper.CreateDateTimeOffset(Convert.ToDateTime(row[IntConstants.Get(15)]), Convert.ToDateTime(row[IntConstants.Get(14)])),
+                            DateTimeHelper.CreateDateTimeOffset(Convert.ToDateTime(row[6]), Convert.ToDateTime(row[7])),
+                            Convert.ToString(row[IntConstants.Get(34)], null));
                         // Parked at 1 while the caller holds the current item, so disposing
                         // mid-sequence closes the rows, resource and connection.
                         this.state = 1;
@@ -296,33 +300,31 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             this.state = -1;
                             // The resource is acquired first, while state is still -1, so a
                             // failure here leaves nothing for Dispose to release.
-                            this.openedResource = ConnectionOpener.duk(StringTable.dar(17770), null);
+                            this.openedResource = OperationScope.Begin(StringTable.Get(17770), null);
                             this.state = -3;
-                            this.connection = SingletonHolder488.gnd(this.Reader, this.cancelToken);
+                            this.connection = this.Reader.OpenConnection(this.cancelToken);
                             this.state = -4;
                             this.cancelToken.ThrowIfCancellationRequested();
                             // Both queries are built by joining the same group ids into the text.
                             // An empty id array yields an empty list inside the query text.
-                            string commandText1 = PasswordStringResolver.drc(StringTable.dar(17665), string.Join<int>(StringTable.dar(21493), (IEnumerable<int>)this.groupIds), StringTable.dar(17567));
-                            IEnumerable<object[]> lookupRows = SingletonHolder516.gph(this.connection, commandText1, Array.Empty<KeyValuePair<string, object>>());
-                            // The selectors are cached in static fields on first use, so later
-                            // enumerations reuse the same delegates.
-                            IEnumerable<Trio<int, int, int>> triples = Enumerable.Select(lookupRows, FolderKeySelectors.ToTripleSelector ?? (FolderKeySelectors.ToTripleSelector = FolderKeySelectors.Instance.ToTriple));
-                            IEnumerable<IGrouping<int, Trio<int, int, int>>> groups = Enumerable.GroupBy(triples, FolderKeySelectors.TripleKeySelector ?? (FolderKeySelectors.TripleKeySelector = FolderKeySelectors.Instance.TripleValue));
+                            string commandText1 = string.Concat(StringTable.Get(17665), string.Join<int>(StringTable.Get(21493), (IEnumerable<int>)this.groupIds), StringTable.Get(17567));
+                            IEnumerable<object[]> lookupRows = this.connection.ExecuteQuery(commandText1);
+                            IEnumerable<Trio<int, int, int>> triples = Enumerable.Select(lookupRows, row => new Trio<int, int, int>(Convert.ToInt32(row[0]), Convert.ToInt32(row[1]), Convert.ToInt32(row[2])));
+                            IEnumerable<IGrouping<int, Trio<int, int, int>>> groups = Enumerable.GroupBy(triples, triple => triple.First);
                             // The first query is read in full before the second starts: its rows
                             // become triples, are grouped by key, and give one sorted id array per
                             // key. A duplicate key would throw in ToDictionary, but GroupBy has
                             // already merged duplicates.
                             this.groupLookup = Enumerable.ToDictionary(
                                 groups,
-                                FolderKeySelectors.GroupSizeSelector ?? (FolderKeySelectors.GroupSizeSelector = FolderKeySelectors.Instance.GroupValue),
-                                FolderKeySelectors.GroupToArraySelector ?? (FolderKeySelectors.GroupToArraySelector = FolderKeySelectors.Instance.GroupToSortedArray));
+                                group => group.Key,
+                                group => group.Select(triple => triple.Second).OrderBy(id => id).ToArray());
                             // A second cancellation check sits between the in-memory lookup and
                             // the row query, so a cancel during the lookup load avoids starting
                             // the second read.
                             this.cancelToken.ThrowIfCancellationRequested();
-                            string commandText2 = PasswordStringResolver.drc(StringTable.dar(17149), string.Join<int>(StringTable.dar(21493), (IEnumerable<int>)this.groupIds), StringTable.dar(17567));
-                            this.rows = SingletonHolder516.gph(this.connection, commandText2, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
+                            string commandText2 = string.Concat(StringTable.Get(17149), string.Join<int>(StringTable.Get(21493), (IEnumerable<int>)this.groupIds), StringTable.Get(17567));
+                            this.rows = this.connection.ExecuteQuery(commandText2).GetEnumerator();
                             this.state = -5;
                             break;
                         case 1:
@@ -338,7 +340,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         this.cancelToken.ThrowIfCancellationRequested();
                         // Each row's parent links come from the prebuilt lookup keyed by the row's
                         // first column, so no query runs per row.
-                        this.current = SingletonHolder564.gsz(SingletonHolder519.gpn(objArray[0]), SingletonHolder551.grz(objArray[1]), SingletonHolder550.grx(objArray[2]), SingletonHolder563.gsx(this.groupLookup, SingletonHolder519.gpn(objArray[0])));
+                        this.current = new SourceGroupList(Convert.ToInt32(objArray[0]), Convert.ToBoolean(objArray[1]), objArray[2].ToInt32OrNull(), this.groupLookup.GetValueOrDefault(Convert.ToInt32(objArray[0])));
                         this.state = 1;
                         finished = true;
                         return true;
@@ -421,8 +423,52 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 (System.Collections.IEnumerator)((IEnumerable<SourceGroupList>)this).GetEnumerator();
         }
 
+        /// <summary>
+        /// Lazy reader for the groups with the given keys, read through GetGroups.
+        /// </summary>
         internal sealed partial class GroupByKeysIterator : System.Collections.Generic.IEnumerable<SourceGroup>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<SourceGroup>, System.IDisposable, System.Collections.IEnumerator
         {
+            public System.Threading.CancellationToken Token;
+            public string[] GroupIds;
+            public SourceDatabaseReader Reader;
+            private System.Collections.Generic.IEnumerator<SourceGroup> rows;
+            private int state;
+            private SourceGroup current;
+            private int ownerThreadId;
+            private System.Threading.CancellationToken cancelToken;
+            private string[] groupIds;
+
+            [DebuggerHidden]
+            public GroupByKeysIterator(int initialState)
+            {
+                this.state = initialState;
+                this.ownerThreadId = Environment.CurrentManagedThreadId;
+            }
+
+            [DebuggerHidden]
+            void System.IDisposable.Dispose()
+            {
+                if (this.state == -5 || this.state == 1)
+                    this.DisposeRows();
+            }
+
+            bool System.Collections.IEnumerator.MoveNext()
+            {
+                if (this.state == 0)
+                {
+                    this.rows = this.Reader.GetGroups(this.groupIds, this.cancelToken).GetEnumerator();
+                    this.state = -5;
+                }
+                if ((this.state == -5 || this.state == 1) && this.rows.MoveNext())
+                {
+                    this.current = this.rows.Current;
+                    this.state = 1;
+                    return true;
+                }
+                ((System.IDisposable)this).Dispose();
+                return false;
+            }
+
             SourceGroup System.Collections.Generic.IEnumerator<SourceGroup>.Current
             {
                 [DebuggerHidden]
@@ -483,6 +529,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             private System.IDisposable openedResource;
             private System.Data.SqlServerCe.SqlCeConnection connection;
             private System.Collections.Generic.IEnumerator<object[]> rows;
+            private System.Collections.Generic.IEnumerator<SourceDbGroupStatistics> items;
+
+            SourceDbGroupStatistics System.Collections.Generic.IEnumerator<SourceDbGroupStatistics>.Current => this.current;
+
+            object System.Collections.IEnumerator.Current => this.current;
 
             [DebuggerHidden]
             public DbGroupStatisticsEnumerator(int initialState)
@@ -504,18 +555,73 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     try
                     {
                         if (previousState == -5 || previousState == 1)
-                            SingletonHolder575.gtv(this);
+                            this.DisposeRows();
                     }
                     finally
                     {
-                        SingletonHolder576.gtx(this);
+                        this.DisposeOpenedResource();
                     }
                 }
                 finally
                 {
-                    SingletonHolder577.gtz(this);
+                    this.DisposeConnection();
                 }
             }
+
+            /// <summary>
+            /// Reads the same rows as GetGroupStatistics, through it.
+            /// </summary>
+            bool System.Collections.IEnumerator.MoveNext()
+            {
+                if (this.state == 0)
+                {
+                    this.items = this.Reader.GetGroupStatistics(this.cancelToken).GetEnumerator();
+                    this.state = -5;
+                }
+                if ((this.state == -5 || this.state == 1) && this.items.MoveNext())
+                {
+                    this.current = this.items.Current;
+                    this.state = 1;
+                    return true;
+                }
+                ((System.IDisposable)this).Dispose();
+                return false;
+            }
+
+            private void DisposeRows()
+            {
+                this.state = -4;
+                this.rows?.Dispose();
+                this.items?.Dispose();
+            }
+
+            private void DisposeOpenedResource()
+            {
+                this.state = -3;
+                this.openedResource?.Dispose();
+            }
+
+            private void DisposeConnection()
+            {
+                this.state = -1;
+                this.connection?.Dispose();
+            }
+
+            void System.Collections.IEnumerator.Reset() =>
+                throw new System.NotSupportedException();
+
+            System.Collections.Generic.IEnumerator<SourceDbGroupStatistics> System.Collections.Generic.IEnumerable<SourceDbGroupStatistics>.GetEnumerator()
+            {
+                var enumerator = this.state == -2 && this.ownerThreadId == Environment.CurrentManagedThreadId
+                    ? this
+                    : new SourceDatabaseReader.DbGroupStatisticsEnumerator(0) { Reader = this.Reader };
+                enumerator.state = 0;
+                enumerator.cancelToken = this.CancelToken;
+                return enumerator;
+            }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
+                ((IEnumerable<SourceDbGroupStatistics>)this).GetEnumerator();
         }
     }
 }

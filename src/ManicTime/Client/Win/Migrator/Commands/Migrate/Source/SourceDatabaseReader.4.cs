@@ -5,11 +5,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     using System.Data.Common;
     using System.Data.SqlServerCe;
     using System.Threading;
-    using Core.Data;
-    using Core.Data.Sql;
-    using Finkit.ManicTime.Common;
-    using Finkit.ManicTime.Common.Timelines;
-    using Finkit.ManicTime.Shared;
+    using Oblatix.ManicTime.Shared.Database;
+    using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
     using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 
     public partial class SourceDatabaseReader 
@@ -22,7 +19,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             // The opener scope is disposed after the connection, because using blocks unwind in
             // reverse order.
-            using (ConnectionOpener.Open("SourceDatabaseReader.Statistics", null))
+            using (OperationScope.Begin("SourceDatabaseReader.Statistics", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
                 // Checked once before the query so that a cancellation during connection opening
@@ -49,7 +46,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 // Rows arrive with the highest event count first, so a caller that stops early
                 // still sees the largest groups.
-                foreach (object[] row in conn.Query(query))
+                foreach (object[] row in conn.ExecuteQuery(query))
                 {
                     // Checked per row so that cancelling stops the work between rows. The thrown
                     // exception also disposes the connection through the using blocks.
@@ -69,7 +66,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatisticsSummary(CancellationToken cancellationToken)
         {
-            using (ConnectionOpener.Open("SourceDatabaseReader.GroupStatisticsSummary", null))
+            using (OperationScope.Begin("SourceDatabaseReader.GroupStatisticsSummary", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -86,7 +83,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 	                GROUP BY TimelineText
 	                ORDER BY EventsCount DESC";
 
-                foreach (object[] row in conn.Query(query))
+                foreach (object[] row in conn.ExecuteQuery(query))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     yield return new SourceDbGroupStatisticsGroup
@@ -105,7 +102,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbTopStatistics> GetTopStatistics(CancellationToken cancellationToken)
         {
-            using (ConnectionOpener.Open("SourceDatabaseReader.Statistics", null))
+            using (OperationScope.Begin("SourceDatabaseReader.Statistics", null))
             using (SqlCeConnection conn = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -129,7 +126,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         ORDER BY EventsCount DESC
                         LIMIT 5";
 
-                foreach (object[] row in conn.Query(query))
+                foreach (object[] row in conn.ExecuteQuery(query))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     yield return new SourceDbTopStatistics

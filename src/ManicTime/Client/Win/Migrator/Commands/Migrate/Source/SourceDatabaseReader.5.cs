@@ -4,7 +4,7 @@ using System.Data.SqlServerCe;
 using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
-using Shared.Storage.Databases;
+using Oblatix.ManicTime.Shared.Database;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbStatisticsGroup> GetGroupStatisticsForAllGroups(CancellationToken cancelToken)
         {
-            using (ConsoleEntry.BeginOperation("Reading-group-statistic-groups", null))
+            using (OperationScope.Begin("Reading-group-statistic-groups", null))
             using (SqlCeConnection sqlCeConnection = OpenConnection(cancelToken))
             {
                 // Checked again after opening, so a cancel that arrives while connecting stops
@@ -51,7 +51,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbStatistics> GetApplicationStatistics(CancellationToken cancelToken)
         {
-            using (ConsoleEntry.BeginOperation("Reading-statistics", null))
+            using (OperationScope.Begin("Reading-statistics", null))
             using (SqlCeConnection connection = OpenConnection(cancelToken))
             {
                 cancelToken.ThrowIfCancellationRequested();

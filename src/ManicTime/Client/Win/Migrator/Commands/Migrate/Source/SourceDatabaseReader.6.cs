@@ -5,7 +5,9 @@ using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Newtonsoft.Json;
+using Oblatix.ManicTime.Shared.Database;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -22,15 +24,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             // check.
             cancellationToken.ThrowIfCancellationRequested();
             // Both resources stay open until enumeration finishes or the enumerator is disposed.
-            using (ConnectionOpener.Open("TimeSheetDatabase.db", null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (OperationScope.Begin("TimeSheetDatabase.db", null))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 string selectSql = "SELECT * FROM TimeSheet";
-                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql))
+                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql))
                 {
                     // The first column holds the whole row as JSON; a null column converts to an
                     // empty string rather than throwing here.
-                    var newTimeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    var newTimeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
                     yield return newTimeSheet;
                 }
 
@@ -40,13 +42,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            using (ConnectionOpener.Open("TagShortcutDatabase.db", null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (OperationScope.Begin("TagShortcutDatabase.db", null))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 string selectSql = "SELECT * FROM TagShortcut";
-                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql))
+                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql))
                 {
-                    var newActivity = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    var newActivity = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
                     yield return newActivity;
                 }
 
@@ -56,15 +58,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public IEnumerable<SourceTagSourceInstanceDocument> GetTagSourceInstances(CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            using (ConnectionOpener.Open("TagSourceDatabase.db", null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (OperationScope.Begin("TagSourceDatabase.db", null))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 string selectSql1 = "SELECT * FROM TagSourceInstance";
-                foreach (object[] containHeaderValues in connection.ExecuteReader(selectSql1))
+                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql1))
                 {
                     // Column 0 is the JSON document, and column 4 holds the level text kept
                     // outside the JSON.
-                    SourceTagSourceInstanceDocument pp = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(containHeaderValues[0], null), SourceSerializerSettings.Instance);
+                    SourceTagSourceInstanceDocument pp = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
                     // Applied after deserialization so the stored column value replaces whatever
                     // the JSON gave.
                     pp.SetLevelString(Convert.ToString(containHeaderValues[4]));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
 using Autofac;
-using Finkit.ManicTime.Shared.Extensions;
+using Oblatix.ManicTime.Shared.Database;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Tag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Tag.Document;
@@ -11,7 +11,6 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Tag.Document.Record;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Newtonsoft.Json;
-using ILogger = Shared.Logging.ILogger;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -28,18 +27,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 @"SELECT * FROM TagSourceInstanceDocument t";
 
             using IDisposable logging =
-                _log.As<Shared.Logging.ILogger>()
-                    .Time($"Reading {nameof(SourceTagSourceInstanceDocument)} from source database...");
-            using SqlCeConnection connection = _connections.Create(DatabaseFile, ct);
+                OperationScope.Begin($"Reading {nameof(SourceTagSourceInstanceDocument)} from source database...", null);
+            using SqlCeConnection connection = OpenConnection(ct);
             var tagSourceInstanceDocuments = connection
-                .ExecuteReader(query);
+                .ExecuteQuery(query);
 
             // Each row is deserialized and yielded before the next is read, so only one row is
             // held in memory and the caller can stop early, which disposes the reader, connection
             // and log timer.
             foreach (object[] fields in tagSourceInstanceDocuments)
             {
-                // Column 0 holds the JSON body; TagSource and Id are then taken from columns 1 and
+                // Column 0 holds the JSON body; TagSource and DocumentId are then taken from columns 1 and
                 // 2, overwriting whatever the JSON set. This relies on the column order of "SELECT
                 // *".
                 SourceTagSourceInstanceDocument documentCache = JsonConvert
@@ -47,7 +45,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 // Column 1 is converted to TagSourceType with ToEnum rather than a direct cast.
                 documentCache.TagSource = fields[1].ToEnum<TagSourceType>();
-                documentCache.Id = (long)fields[2];
+                documentCache.DocumentId = (int)(long)fields[2];
 
                 yield return documentCache;
             }
@@ -59,13 +57,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             string query = "SELECT * FROM TagSourceInstanceCacheDocument t";
 
             using IDisposable logging =
-                _log.As<ILogger>()
-                    .Time($"Reading {nameof(SourceTagSourceInstanceCacheDocument)} from source database...");
-            using SqlCeConnection connection = _connections.Create(DatabaseFile, ct);
+                OperationScope.Begin($"Reading {nameof(SourceTagSourceInstanceCacheDocument)} from source database...", null);
+            using SqlCeConnection connection = OpenConnection(ct);
             // Cancellation is checked once, after the connection opens and before the query runs;
             // it is not checked again between rows.
             ct.ThrowIfCancellationRequested();
-            using IEnumerator<object[]> cachedInstances = connection.ExecuteReader(query).GetEnumerator();
+            using IEnumerator<object[]> cachedInstances = connection.ExecuteQuery(query).GetEnumerator();
             // The enumerator is held in a using block, so abandoning the sequence part way through
             // still releases the underlying reader.
             while (cachedInstances.MoveNext())
@@ -89,10 +86,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             string query = "SELECT * FROM Server;";
 
-            using IDisposable logging = _log.As<ILogger>().Time("Reading Server from source database...");
-            using SqlCeConnection connection = _connections.Create(DatabaseFile, ct);
+            using IDisposable logging = OperationScope.Begin("Reading Server from source database...", null);
+            using SqlCeConnection connection = OpenConnection(ct);
             ct.ThrowIfCancellationRequested();
-            using IEnumerator<object[]> servers = connection.ExecuteReader(query).GetEnumerator();
+            using IEnumerator<object[]> servers = connection.ExecuteQuery(query).GetEnumerator();
             while (servers.MoveNext())
                 yield return new SourceServer
                 {
@@ -121,10 +118,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                   [ServerDocument]";
 
             using IDisposable logging =
-                _log.As<ILogger>()
-                    .Time("Reading ServerDocument from source database...");
-            using SqlCeConnection connection = _connections.Create(DatabaseFile, ct);
-            using IEnumerator<object[]> serverDocuments = connection.ExecuteReader(query).GetEnumerator();
+                OperationScope.Begin("Reading ServerDocument from source database...", null);
+            using SqlCeConnection connection = OpenConnection(ct);
+            using IEnumerator<object[]> serverDocuments = connection.ExecuteQuery(query).GetEnumerator();
 
             while (serverDocuments.MoveNext())
             {

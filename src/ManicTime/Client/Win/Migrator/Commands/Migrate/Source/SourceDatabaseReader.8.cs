@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
-using Finkit.ManicTime.Shared.Loggers;
+using Oblatix.ManicTime.Shared.Database;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using ManicTime.Client.Win.Migrator.Infrastructure;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Newtonsoft.Json;
-using Shared.Storage.Sqlite.Infrastructure;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -19,8 +18,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceServerDocument> GetServerDocuments(CancellationToken cancellationToken)
         {
-            using (IDisposable console = Console.Write("Loading server database..."))
-            using (SqlCeConnection connection = _sourceDatabaseConnector.CreateConnection(cancellationToken))
+            using (IDisposable console = OperationScope.Begin("Loading server database...", null))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 // Checked once before querying; rows already being streamed are not interrupted by
                 // cancellation here.
@@ -47,8 +46,8 @@ FROM [Documents]
 
         public IEnumerable<SourceTimelineShare> GetTimelinesSharing(CancellationToken cancellationToken)
         {
-            using (IDisposable console = Console.Write("Loading timeline shares..."))
-            using (SqlCeConnection connection = _sourceDatabaseConnector.CreateConnection(cancellationToken))
+            using (IDisposable console = OperationScope.Begin("Loading timeline shares...", null))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 const string query = @"SELECT [TimelineShareId], [TimelineId], [SharedWithEmail], [SharerUserId], [CreatedOn], [ViewedOn]
@@ -74,8 +73,8 @@ FROM [TimelineShares]
         public IEnumerable<SourceFreshBooksDailyTimeEntryPerProjectDocument> GetFreshBooksDailyTimeEntryPerProject(
             CancellationToken cancellationToken)
         {
-            using (IDisposable console = Console.Write("Loading FreshBooks database..."))
-            using (SqlCeConnection connection = _sourceDatabaseConnector.CreateConnection(cancellationToken))
+            using (IDisposable console = OperationScope.Begin("Loading FreshBooks database...", null))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 const string query = @"SELECT [DocumentId], [Document], [Created], [Modified]

@@ -1,14 +1,60 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     public partial class SourceDatabaseReader
     {
+        /// <summary>
+        /// Lazy reader for the FreshBooks daily entries, read through
+        /// GetFreshBooksDailyTimeEntryPerProject.
+        /// </summary>
         internal sealed partial class FreshBooksDailyEntryEnumerator : IEnumerable<SourceFreshBooksDailyTimeEntryPerProjectDocument>, IEnumerator<SourceFreshBooksDailyTimeEntryPerProjectDocument>
         {
+            public SourceDatabaseReader owner;
+            public CancellationToken CancelSignal;
+            private CancellationToken cancelToken;
+            private SqlCeConnection connection;
+            private IEnumerator<SourceFreshBooksDailyTimeEntryPerProjectDocument> rows;
+            private SourceFreshBooksDailyTimeEntryPerProjectDocument current;
+            private int state;
+            private readonly int initialThreadId;
+
+            public FreshBooksDailyEntryEnumerator(int initialState)
+            {
+                state = initialState;
+                initialThreadId = Environment.CurrentManagedThreadId;
+            }
+
+            public bool MoveNext()
+            {
+                if (state == 0)
+                {
+                    rows = owner.GetFreshBooksDailyTimeEntryPerProject(cancelToken).GetEnumerator();
+                    state = -4;
+                }
+                if ((state == -4 || state == 1) && rows.MoveNext())
+                {
+                    current = rows.Current;
+                    state = 1;
+                    return true;
+                }
+                Dispose();
+                return false;
+            }
+
+            public void Dispose()
+            {
+                if (state == -4 || state == 1)
+                    DisposeRows();
+                if (state == -3)
+                    DisposeConnection();
+            }
+
             /// <summary>
             /// Sets the state to -1 before disposing the connection, so a later dispose or move
             /// after this point sees the enumerator as finished.

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
+using Dapper;
+using Oblatix.ManicTime.Shared.Database;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
@@ -31,8 +32,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 		{
 			// The log entry is disposed after the connection, so the logged read covers opening,
 			// querying and closing.
-			using (var logEntry = Log.Source.Read("Database settings"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Database settings", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -42,7 +43,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 					// No 'settings' row gives null instead of default settings, so callers must
 					// handle null.
-					var databaseSettings = settingJson == null ? null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(settingJson, JsonSerializerSettingsFactory.Create());
+					var databaseSettings = settingJson == null ? null : JsonConvert.DeserializeObject<SourceDatabaseSettings>(settingJson, JsonSettingsProvider.GetSettings());
 
 					return databaseSettings;
 				}
@@ -50,7 +51,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceTimeline> GetTimelines(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -66,7 +67,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceFolder> GetFolders(int timelineId, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -86,7 +87,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceFolder> GetFolders(int[] folderIds, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -109,7 +110,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceFolder> GetFolders(string[] folderKeys, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -131,7 +132,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceGroup> GetGroups(int[] groupIds, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -155,7 +156,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceGroup> GetGroups(string[] groupKeys, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -179,7 +180,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceGroupList> GetGroupLists(int[] groupListIds, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -199,8 +200,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public int CountActivities(int timelineId, CancellationToken cancellationToken)
 		{
-			using (var logEntry = Log.Source.Read("Activities"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Activities", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -217,7 +218,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceActivity> GetActivities(int timelineId, CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -239,19 +240,19 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		/// <summary>
 		/// Opening the connection is the whole check. A wrong or missing password makes
-		/// GetConnection throw, and nothing is queried afterwards.
+		/// OpenConnection throw, and nothing is queried afterwards.
 		/// </summary>
 		public void AssertPassword(CancellationToken cancellationToken)
 		{
-			using (GetConnection(cancellationToken))
+			using (OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 			}
 		}
 
-		public IEnumerable<SourceDbGroupStatistics> GetGroupStatistics(CancellationToken cancellationToken)
+		public IEnumerable<SourceDbGroupStatistics> GetStatisticsGroupsWithStatistics(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -270,9 +271,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 			}
 		}
 
-		public IEnumerable<SourceDbTopStatistics> GetTopStatistics(CancellationToken cancellationToken)
+		public IEnumerable<SourceDbTopStatistics> GetTopGroupStatistics(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -288,7 +289,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatisticsGroup(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -304,7 +305,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceDbStatistics> GetStatistics(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -320,7 +321,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -336,7 +337,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceTimeSheet> GetTimesheets(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -347,9 +348,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 			}
 		}
 
-		public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
+		public IEnumerable<SourceTagShortcut> GetTimelineShortcuts(CancellationToken cancellationToken)
 		{
-			using (var connection = GetConnection(cancellationToken))
+			using (var connection = OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
@@ -374,8 +375,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public SourcePinnedTag[] GetPinnedTags(CancellationToken cancellationToken)
 		{
-			using (var logEntry = Log.Source.Read("Pinned tags"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Pinned tags", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -390,7 +391,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 					if (settingJson == null)
 						return null;
 
-					var result = JsonConvert.DeserializeObject<SourcePinnedTagsDocument>(settingJson, JsonSerializerSettingsFactory.Create());
+					var result = JsonConvert.DeserializeObject<SourcePinnedTagsDocument>(settingJson, JsonSettingsProvider.GetSettings());
 
 					return result.PinnedTags;
 				}
@@ -398,8 +399,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 		public SourceLastActiveTagController GetLastActiveTagController(CancellationToken cancellationToken)
 		{
-			using (var logEntry = Log.Source.Read("Last active tag controller"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Last active tag controller", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -408,14 +409,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 					var settingJson = connection.ExecuteScalar<string>(sql);
 
-					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastActiveTagController>(settingJson, JsonSerializerSettingsFactory.Create());
+					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastActiveTagController>(settingJson, JsonSettingsProvider.GetSettings());
 				}
 		}
 
 		public SourceLastStopwatchTag GetLastStopwatchTag(CancellationToken cancellationToken)
 		{
-			using (var logEntry = Log.Source.Read("Last stopwatch tag"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Last stopwatch tag", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -425,14 +426,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 					var settingJson = connection.ExecuteScalar<string>(sql);
 
-					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastStopwatchTag>(settingJson, JsonSerializerSettingsFactory.Create());
+					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastStopwatchTag>(settingJson, JsonSettingsProvider.GetSettings());
 				}
 		}
 
 		public SourceLastTimerDurations GetLastTimerDurations(CancellationToken cancellationToken)
 		{
-			using (var logEntry = Log.Source.Read("Last used timer durations"))
-				using (var connection = GetConnection(cancellationToken))
+			using (var logEntry = OperationScope.Begin("Last used timer durations", null))
+				using (var connection = OpenConnection(cancellationToken))
 				{
 					cancellationToken.ThrowIfCancellationRequested();
 
@@ -441,7 +442,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
 					var settingJson = connection.ExecuteScalar<string>(sql);
 
-					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastTimerDurations>(settingJson, JsonSerializerSettingsFactory.Create());
+					return settingJson == null ? null : JsonConvert.DeserializeObject<SourceLastTimerDurations>(settingJson, JsonSettingsProvider.GetSettings());
 				}
 		}
 	}

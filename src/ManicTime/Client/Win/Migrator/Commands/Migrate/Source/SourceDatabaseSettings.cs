@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
   #region Nested Type: SourceDatabaseSettings
@@ -16,6 +18,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     public string InstanceName { get { return _instanceName; } }
 
     public bool? IsDefaultInstanceName { get { return _isDefaultInstanceName; } }
+
+    public string UserName { get; set; }
+
+    /// <summary>
+    /// Whether UserName is the Windows user's name; null when the document does not say.
+    /// </summary>
+    public bool? UseWindowsUser { get; set; }
+
+    public Dictionary<string, object> Settings { get; set; }
 
     public SourceDatabaseSettings(string databaseId, string instanceName, bool? isDefaultInstanceName)
     {

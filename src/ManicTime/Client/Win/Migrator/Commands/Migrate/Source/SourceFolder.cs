@@ -1,5 +1,3 @@
-using Shared.Storage.Ids;
-
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -8,14 +6,28 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceFolder
     {
-        private readonly int folderId;
-        private readonly string displayName;
+        private int folderId;
+        private string displayName;
         private readonly int color;
-        private readonly string key;
+        private string key;
         public int FolderId { get => folderId; }
         public string DisplayName { get => displayName; }
         public int Color { get => color; }
         public string Key { get => key; }
+        public int Id { get => folderId; private set => folderId = value; }
+
+        // Columns of the reader's query, which Dapper writes under their own names.
+        private string ObjectKey { set => key = value; }
+        private string Name { set => displayName = value; }
+
+        private SourceFolder()
+        {
+        }
+
+        public SourceFolder(uint id, string name, uint parentId, string fullPath)
+            : this((int)id, name, 0, fullPath)
+        {
+        }
 
         public SourceFolder(
             int folderId,

@@ -1,5 +1,3 @@
-using Shared.Storage.Ids;
-
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -8,14 +6,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceGroup
     {
-        private readonly int groupId;
-        private readonly string displayName;
+        private int groupId;
+        private string displayName;
         private readonly int color;
         private readonly byte[] icon16;
         private readonly byte[] icon32;
-        private readonly int? folderId;
+        private int? folderId;
         private readonly string textData;
-        private readonly string key;
+        private string key;
         private readonly bool deleteWhenNotUsed;
         private readonly bool skipColor;
         public int GroupId { get => groupId; }
@@ -32,6 +30,22 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public string Key { get => key; }
         public bool DeleteWhenNotUsed { get => deleteWhenNotUsed; }
         public bool SkipColor { get => skipColor; }
+        public int Id { get => groupId; private set => groupId = value; }
+
+        // Columns of the reader's query, which Dapper writes under their own names (FolderId into
+        // folderId).
+        private string ObjectKey { set => key = value; }
+        private string Name { set => displayName = value; }
+
+        private SourceGroup()
+        {
+        }
+
+        public SourceGroup(uint id, string name, uint parentId, uint? totalTime, uint? totalIdleTime, int? type,
+            string description, string tags, long? firstEvent, long? lastEvent)
+            : this((int)id, name, 0, null, null, (int)parentId, description, tags, false, false)
+        {
+        }
 
         public SourceGroup(
             int groupId,

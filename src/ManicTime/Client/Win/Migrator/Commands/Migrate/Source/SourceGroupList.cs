@@ -5,7 +5,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceGroupList
     {
-        private readonly int groupListId;
+        private int groupListId;
         private readonly bool deleteWhenNotUsed;
         private readonly int? color;
         private readonly int[] groupIds;
@@ -18,6 +18,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// record.
         /// </summary>
         public int[] GroupIds { get => groupIds; }
+        public int Id { get => groupListId; private set => groupListId = value; }
+
+        /// <summary>
+        /// Used by Dapper. The reader's query gives no group ids, so the list has none.
+        /// </summary>
+        private SourceGroupList()
+        {
+            groupIds = new int[0];
+        }
 
         public SourceGroupList(
             int groupListId,

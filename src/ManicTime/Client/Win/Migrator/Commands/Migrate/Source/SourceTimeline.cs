@@ -1,5 +1,4 @@
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
-using Shared.Storage.Ids;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -10,10 +9,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class SourceTimeline
     {
-        private readonly int timelineId;
+        private int timelineId;
         private readonly string typeName;
-        private readonly string displayName;
-        private readonly int displayOrder;
+        private string displayName;
+        private int displayOrder;
         private readonly string genericTypeName;
         private readonly string sourceTypeName;
         private readonly string sourceAddress;
@@ -29,6 +28,21 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public string SourceAddress { get => sourceAddress; }
         public int UpdateInterval { get => updateInterval; }
         public string TextData { get => textData; }
+        public int Id { get => timelineId; private set => timelineId = value; }
+        public string Key { get; private set; }
+        /// <summary>
+        /// The timeline's sort order.
+        /// </summary>
+        public int TypeOrder { get => displayOrder; }
+
+        // Columns of the reader's query, which Dapper writes under their own names.
+        private string ObjectKey { set => Key = value; }
+        private string Name { set => displayName = value; }
+        private int SortOrder { set => displayOrder = value; }
+
+        private SourceTimeline()
+        {
+        }
 
         public SourceTimeline(
             int timelineId,

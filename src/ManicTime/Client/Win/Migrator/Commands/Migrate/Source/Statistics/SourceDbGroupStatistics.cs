@@ -8,8 +8,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
     {
         private int groupStatisticsId;
         private string operatorNr;
+        private string timelineName;
+        private int eventCount;
 
         public int GroupStatisticsId { get => groupStatisticsId; set => groupStatisticsId = value; }
         public string Operator { get => operatorNr; set => operatorNr = value; }
+        public string TimelineName { get => timelineName; set => timelineName = value; }
+        public int EventCount { get => eventCount; set => eventCount = value; }
     }
 }

@@ -18,7 +18,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         public static Tuple<int, TagSourceInstanceDocument>[] CreateTagSourceInstanceDocuments(SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
             return sourceDatabaseReader
-                .ReadAllSourceTagSourceInstanceDocument(cancellationToken)
+                .ReadAllTagSourceInstanceDocuments(cancellationToken)
                 .HandleVirtualUnassigned(sourceDatabaseReader, migrationInfo, cancellationToken)
                 .Select(x => new Tuple<int, TagSourceInstanceDocument>(x.Id, CreateTagSourceInstanceDocument(x)))
                 .ToArray();
@@ -28,7 +28,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         {
             // Read once up front: the per-id lookup below scans this array linearly for every
             // migrated instance, so each lookup costs O(n).
-            var tagSourceInstanceCacheDocuments = sourceDatabaseReader.ReadAllSourceTagSourceCacheInstanceDocument(cancellationToken).ToArray();
+            var tagSourceInstanceCacheDocuments = sourceDatabaseReader.ReadAllTagSourceInstanceCacheDocuments(cancellationToken).ToArray();
             return migratedTagSourceInstanceIdMap
                 .Select(x =>
                 {

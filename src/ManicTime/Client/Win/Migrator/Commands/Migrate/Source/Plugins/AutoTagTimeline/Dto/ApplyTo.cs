@@ -1,4 +1,4 @@
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.AutoTagTimeline.Dto
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.AutoTagTimeline.Dto
 {
 /// <summary>
 /// Values follow declaration order from 0, so reordering renumbers members.

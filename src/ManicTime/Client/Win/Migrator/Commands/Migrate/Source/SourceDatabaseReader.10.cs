@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Linq;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Common;
-using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
-using CyveTor.Client.Win.Migrator.Infrastructure.Db;
-using CyveTor.Client.Win.Migrator.Logging;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
+using Oblatix.ManicTime.Shared.Database;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     public partial class SourceDatabaseReader
     {
@@ -18,17 +16,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         private IEnumerable<SourceFolder> GetSourceFoldersImpl(CancellationToken cancellationToken, string[] folderNames)
         {
-            using var logger = Logger.Init("ENUMERATING SQL CE 4.0 DATABASE");
+            using var logger = OperationScope.Begin("ENUMERATING SQL CE 4.0 DATABASE", null);
 
             // Checked before opening the connection so an already cancelled call never touches the
             // database.
             cancellationToken.ThrowIfCancellationRequested();
-            using var conn = GetSqlCeConnection(cancellationToken);
+            using var conn = OpenConnection(cancellationToken);
             // Each key goes through NormalizeKey before it is joined into the IN list. The keys
             // are matched against the Name column, not Id or FullPath.
             var selectQuery = "SELECT Id, Name, ParentId, FullPath FROM [Folder] WHERE Name IN (" +
                               string.Join(", ", folderNames.Select(NormalizeKey)) + ")";
-            using var rows = conn.QueryData(selectQuery).GetEnumerator();
+            using var rows = conn.ExecuteQuery(selectQuery).GetEnumerator();
             while (rows.MoveNext())
             {
                 var r = rows.Current;
@@ -49,16 +47,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         private IEnumerable<SourceGroup> GetGroupsByIdsImpl(CancellationToken cancellationToken, int[] ids)
         {
-            using var logger = Logger.Init("ENUMERATING SQL CE 4.0 DATABASE");
+            using var logger = OperationScope.Begin("ENUMERATING SQL CE 4.0 DATABASE", null);
 
             cancellationToken.ThrowIfCancellationRequested();
-            using var conn = GetSqlCeConnection(cancellationToken);
+            using var conn = OpenConnection(cancellationToken);
             // The ids are joined as plain integers, for example [3, 7] gives "Id IN (3, 7)".
             var selectQuery = $"SELECT Id, Name, ParentId, " +
                               $"TotalTimeDuration, TotalIdleTimeDuration, [Type], " +
                               $"Description, Tags, FirstEvent, LastEvent " +
                               $"FROM [Group] WHERE Id IN ({string.Join(", ", ids)})";
-            using var rows = conn.QueryData(selectQuery).GetEnumerator();
+            using var rows = conn.ExecuteQuery(selectQuery).GetEnumerator();
             while (rows.MoveNext())
             {
                 var r = rows.Current;
@@ -83,17 +81,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         private IEnumerable<SourceGroup> GetGroupsByKeysImpl(CancellationToken cancelToken, string[] groupIds)
         {
-            using var logger = Logger.Init("ENUMERATING SQL CE 4.0 DATABASE");
+            using var logger = OperationScope.Begin("ENUMERATING SQL CE 4.0 DATABASE", null);
 
             cancelToken.ThrowIfCancellationRequested();
-            using var conn = GetSqlCeConnection(cancelToken);
+            using var conn = OpenConnection(cancelToken);
             // Group keys go through NormalizePath and are matched against FullPath, unlike
             // folders, which match on Name.
             var selectQuery = $"SELECT Id, Name, ParentId, " +
                               $"TotalTimeDuration, TotalIdleTimeDuration, [Type], " +
                               $"Description, Tags, FirstEvent, LastEvent " +
                               $"FROM [Group] WHERE FullPath IN ({string.Join(", ", groupIds.Select(NormalizePath))})";
-            using var rows = conn.QueryData(selectQuery).GetEnumerator();
+            using var rows = conn.ExecuteQuery(selectQuery).GetEnumerator();
             while (rows.MoveNext())
             {
                 var r = rows.Current;
@@ -112,6 +110,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                 yield return @group;
             }
+        }
+
+        /// <summary>
+        /// The key as a quoted SQL literal for the IN lists above, e.g. O'Hara gives 'O''Hara'.
+        /// </summary>
+        private static string NormalizeKey(string key)
+        {
+            return "'" + key.Replace("'", "''") + "'";
+        }
+
+        private static string NormalizePath(string path)
+        {
+            return NormalizeKey(path);
         }
     }
 }

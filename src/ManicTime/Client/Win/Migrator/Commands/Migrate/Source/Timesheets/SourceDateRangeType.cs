@@ -1,4 +1,4 @@
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
 {
 /// <summary>
 /// Numbering runs on from Today = 0, so Custom is 13 and MaxRange 14.

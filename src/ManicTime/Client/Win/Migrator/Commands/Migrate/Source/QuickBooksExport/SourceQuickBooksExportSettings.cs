@@ -1,0 +1,9 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport
+{
+    /// <summary>
+    /// The QuickBooks export plug-in's settings document; the code reads none of its values.
+    /// </summary>
+    public class SourceQuickBooksExportSettings
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
+{
+    public enum SourceServerType
+    {
+        Main,
+    }
+}

@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Migrator.Tests
+{
+    public class PasswordTests
+    {
+        [Fact]
+        public async Task Migrate_with_the_source_password_passes_the_check_and_copies_the_source()
+        {
+            using (var program = new TestProgram())
+            {
+                var source = Path.Combine(program.DataDir, "ManicTime.sdf");
+                new SourceDatabase(source, "pass;word").Dispose();
+
+                await program.MigrateAsync("-pass", "pass;word");
+
+                Assert.Contains("Starting migration", program.Output);
+                Assert.DoesNotContain("not a database", program.Output);
+                var copy = Directory.GetFiles(program.TempDir, "*", SearchOption.AllDirectories).Single();
+                Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(copy));
+            }
+        }
+
+        [Theory]
+        [InlineData("-pass", "wrong")]
+        [InlineData]
+        public async Task Migrate_with_a_wrong_or_no_password_stops_before_anything_is_copied(params string[] args)
+        {
+            using (var program = new TestProgram())
+            {
+                var source = Path.Combine(program.DataDir, "ManicTime.sdf");
+                new SourceDatabase(source, "password").Dispose();
+
+                Assert.NotEqual(0, await program.MigrateAsync(args));
+
+                Assert.Contains("file is encrypted or is not a database", program.Output);
+                Assert.Equal(new[] { source }, Directory.GetFileSystemEntries(program.DataDir));
+                Assert.False(Directory.Exists(program.TempDir));
+            }
+        }
+    }
+}
