@@ -1,5 +1,8 @@
 using Autofac;
+using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.Sqlite;
+using Shared.Storage.Sqlite.DocumentDb;
+using Shared.Storage.Sqlite.Sequences;
 
 namespace Shared.Storage
 {
@@ -11,6 +14,10 @@ namespace Shared.Storage
         protected override void Load(ContainerBuilder builder)
         {
             builder.RegisterType<SqliteConnectionStringFactory>().As<ISqliteConnectionStringFactory>().SingleInstance();
+            // One instance holds the one shared connection of each database file.
+            builder.RegisterType<SqliteSqlDatabaseProvider>().AsSelf().As<ISqlTimelineDatabaseProvider>().SingleInstance();
+            builder.RegisterType<SqliteDocumentDatabaseProvider>();
+            builder.RegisterType<SqliteSequence>();
         }
     }
 }
