@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -19,7 +18,7 @@ namespace Migrator.Tests
 
                 Assert.Contains("Starting migration", program.Output);
                 Assert.DoesNotContain("not a database", program.Output);
-                var copy = Directory.GetFiles(program.TempDir, "*", SearchOption.AllDirectories).Single();
+                var copy = Path.Combine(program.TempDir, "ManicTime.sdf", "ManicTimeCore.db");
                 Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(copy));
             }
         }
