@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
@@ -17,7 +18,7 @@ internal partial class MigrationStartupService : IStartupService
 {
     private void ApplyVersionSetting(ref DynamicSettings settings, CancellationToken cancellationToken)
     {
-        using (ConsoleEntry.Start("Adding user settings"))
+        using (OperationScope.Begin("Adding user settings", null))
         {
             var usersCount = sourceDatabaseReader.GetSequenceValue("Restoring users", cancellationToken);
 
@@ -32,7 +33,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         SettingsServerDto[] sourceServers;
 
-        using (ConsoleEntry.Start("Restore additional data"))
+        using (OperationScope.Begin("Restore additional data", null))
         {
             var serverSettings = ServerSettingsMigration.MigrateServers(sourceDatabaseReader, auxiliaryService, info, cancellationToken);
 
@@ -44,7 +45,7 @@ internal partial class MigrationStartupService : IStartupService
 
             // Timelines are restored only when at least one server exists, because the empty case
             // returns before this point.
-            info.RestoreTimelines(serverSettings.Item1);
+            info.SetPrimaryServer(serverSettings.Item1);
 
             // This requires a server flagged as the computer server; First throws if there is
             // none. If several are flagged, only the first goes to "UsedServerNames" and the rest
@@ -72,7 +73,7 @@ internal partial class MigrationStartupService : IStartupService
         Dictionary<string, int> existingSuggestedHashes,
         CancellationToken cancellationToken)
     {
-        using (ConsoleEntry.Start("Reading change logs"))
+        using (OperationScope.Begin("Reading change logs", null))
         {
             // The comparison is ordinal and case-sensitive against the schema name. Origins
             // matching neither schema fall through to an empty result.
@@ -131,13 +132,13 @@ internal partial class MigrationStartupService : IStartupService
                 var documentTimelineHash = default(RandomSequence);
                 var documentIdentity = 0;
 
-                // Only folders that appear in the hash map are kept, and Distinct means a folder
+                // Only folders not yet in the hash map are read, and Distinct means a folder
                 // shared by several groups is read once.
                 var folderIds = countedGroupIds.Values
                     .Where(g => g.FolderId.HasValue)
                     .Select(g => g.FolderId.Value)
                     .Distinct()
-                    .Where(id => documentTimelineHashMap.ContainsKey(id))
+                    .Where(id => !documentTimelineHashMap.ContainsKey(id))
                     .ToArray();
 
                 var folderMap = new Dictionary<int, SourceFolder>();
@@ -151,7 +152,7 @@ internal partial class MigrationStartupService : IStartupService
                 }
 
                 foreach (var group in keys.Select(key => countedGroupIds.Values.First(g => g.Key == key)))
-                    TryAddChanges(
+                    TryAddGroupChange(
                         timelineOrigin,
                         databaseStructure,
                         group.Id,
@@ -178,22 +179,22 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private Change[] BuildFolderChanges(string origin, int migratorHash, Dictionary<int, int> documentTimelineHashMap, RandomSequence documentTimelineHash, int documentIdentity, CancellationToken cancellationToken)
     {
-        using (ConsoleEntry.Start("Reading folders"))
+        using (OperationScope.Begin("Reading folders", null))
         {
             var folders = sourceDatabaseReader.GetFolders(migratorHash, cancellationToken).ToArray();
             var folderIds = folders
                 .Select(f => f.Id)
                 .Distinct()
-                .Where(id => documentTimelineHashMap.ContainsKey(id))
+                .Where(id => !documentTimelineHashMap.ContainsKey(id))
                 .ToArray();
 
-            // If none of the folders read has an entry in the hash map, no changes are produced.
+            // If every folder read has an entry in the hash map already, no changes are produced.
             if (!folderIds.Any())
                 return Array.Empty<Change>();
 
             var cachedTimelines = new List<Change>();
 
-            // Every folder Id is passed, but the dictionary holds only folders present in the hash
+            // Every folder Id is passed, but the dictionary holds only folders not yet in the hash
             // map.
             foreach (var folder in folders)
                 TryAddFolderChange(

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 
 internal partial class MigrationStartupService : IStartupService
@@ -26,6 +26,9 @@ internal partial class MigrationStartupService : IStartupService
 		await MigrateChangeLogsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await ReportStatisticsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
+		// Every step succeeded: MigrateConfigurationStartupService finalizes the run when it stops.
+		MigrationResult.Completed = true;
+
 		Console.CursorVisible = true;
 
 		return default(StartupServiceStartResult);
@@ -38,7 +41,7 @@ internal partial class MigrationStartupService : IStartupService
 
 	private async Task PrepareDatabasesAsync(CancellationToken cancellationToken)
 	{
-		using (new ConsoleEntry(StringTable.Get(21495), null))
+		using (OperationScope.Begin(StringTable.Get(21495), null))
 		{
 			var databaseSettings = sourceDatabaseReader.GetDatabaseSettings(cancellationToken);
 			// With no source settings, nothing is written to the global app settings or the target
@@ -56,10 +59,10 @@ internal partial class MigrationStartupService : IStartupService
 					|| databaseSettings.UseWindowsUser == true
 					&& String.Equals(databaseSettings.UserName, WindowsIdentity.GetCurrent().Name)))
 			{
-				using (var settingsUpdater = await globalAppSettings.GetGlobalUpdater(cancellationToken).ConfigureAwait(false))
+				using (var settingsUpdater = await globalAppSettings.CreateUpdaterAsync(cancellationToken).ConfigureAwait(false))
 				{
-					settingsUpdater.SetValue(StringTable.Get(21389), databaseSettings.UserName);
-					await settingsUpdater.Save(cancellationToken).ConfigureAwait(false);
+					settingsUpdater.Set(StringTable.Get(21389), databaseSettings.UserName);
+					await settingsUpdater.SaveAsync(cancellationToken).ConfigureAwait(false);
 				}
 			}
 

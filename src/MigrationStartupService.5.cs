@@ -4,8 +4,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.Logging;
 using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage;
 using Shared.Storage.Databases;
 using Shared.Storage.Databases.Sql.Timelines;
@@ -30,12 +33,12 @@ internal partial class MigrationStartupService : IStartupService
         arguments.Timeline = timeline;
         arguments.Transaction = transaction;
 
-        using (ConnectionOpener.Open(StringTable.Get(20710), null))
+        using (OperationScope.Begin(StringTable.Get(20710), null))
         {
             var context = new MigrationContext();
             context.Arguments = arguments;
 
-            Log.Info(StringTable.Get(20639), NameHasher.Hash(SchemaNameReader.Read(timeline.TimelineKey)));
+            Logger.Info(StringTable.Get(20639) + timeline.TimelineKey.Name);
 
             // A timeline with no activities returns null, so the caller gets no change log and no
             // entity keys.
@@ -43,17 +46,17 @@ internal partial class MigrationStartupService : IStartupService
                 return null;
 
             // The child's share of overall progress scales with this timeline's part of all
-            // activities; for example, 250 of 1000 activities gets a quarter of the weight.
-            // Integer division rounds it down.
-            context.Progress = progressReport.CreateChild(activityCount, IntConstants.GetWeight(3) * activityCount / totalActivityCount);
+            // activities; for example, 250 of 1000 activities gets a quarter of the migration's
+            // share.
+            context.Progress = progressReport.GetReporter(activityCount, CompletionPercent * activityCount / totalActivityCount);
 
             var changeLog = await targetCoreDatabase
                 .GetChangeLogAsync(transaction, timeline.Id, cancellationToken)
                 .ConfigureAwait(false);
 
-            var changeLogIds = MigrationIdMapFactory.Create();
-            var entityIds = MigrationIdMapFactory.Create();
-            var entityKeys = MigrationIdMapFactory.Create();
+            var changeLogIds = new Dictionary<int, int>();
+            var entityIds = new Dictionary<int, int>();
+            var entityKeys = new Dictionary<int, int>();
             var entityNames = new Dictionary<int, string>();
             // Type codes match names without regard to case, but type names use the default
             // case-sensitive comparer.
@@ -68,8 +71,8 @@ internal partial class MigrationStartupService : IStartupService
 
             Action<Change> changeHandler = context.AddChange;
 
-            var oldChanges = CreateTagChanges(
-                SchemaNameReader2.Read(sourceTimeline),
+            var oldChanges = BuildChanges(
+                sourceTimeline.GetSchemaName(),
                 timeline.TimelineKey,
                 changeLogIds,
                 entityIds,
@@ -87,8 +90,8 @@ internal partial class MigrationStartupService : IStartupService
             var maxChangeVersion = oldChanges.Any() ? oldChanges.Max(c => c.Version) : 0;
             oldChanges.Each(changeHandler);
 
-            var newChanges = CreateNewChanges(
-                SchemaNameReader2.Read(sourceTimeline),
+            var newChanges = BuildFolderChanges(
+                sourceTimeline.GetSchemaName(),
                 sourceTimeline.TimelineId,
                 changeLogIds,
                 sequenceOfLast,
@@ -110,7 +113,7 @@ internal partial class MigrationStartupService : IStartupService
 
             newChanges.Each(changeHandler);
 
-            var activityScope = ConnectionOpener.Open(StringTable.Get(20614), null);
+            var activityScope = OperationScope.Begin(StringTable.Get(20614), null);
             Task writeTask = null;
             try
             {
@@ -128,10 +131,10 @@ internal partial class MigrationStartupService : IStartupService
                         activityScope.Dispose();
                         activityScope = null;
 
-                        using (ConnectionOpener.Open(StringTable.Get(20660), null))
+                        using (OperationScope.Begin(StringTable.Get(20660), null))
                         {
-                            var changeList = CreateActivityChanges(
-                                SchemaNameReader2.Read(sourceTimeline),
+                            var changeList = BuildChanges(
+                                sourceTimeline.GetSchemaName(),
                                 timeline.TimelineKey,
                                 array,
                                 changeLogIds,
@@ -148,16 +151,17 @@ internal partial class MigrationStartupService : IStartupService
                             // The first sequence is taken from activities only when neither tag
                             // changes nor timeline changes produced any entry.
                             if (sequenceOfFirst == null)
-                                sequenceOfFirst = ChangeKeyReader.Read(changeList.First());
+                                sequenceOfFirst = changeList.FirstOrDefault()?.Sequence;
                             // Each batch carries the last sequence and highest version forward so
-                            // the next batch continues after them.
-                            sequenceOfLast = ChangeKeyReader.Read(changeList.Last());
+                            // the next batch continues after them; a batch whose activities were
+                            // all skipped carries them on unchanged.
+                            sequenceOfLast = changeList.LastOrDefault()?.Sequence ?? sequenceOfLast;
 
-                            maxChangeVersion = changeList.Max(c => c.Version);
+                            maxChangeVersion = changeList.Select(c => c.Version).DefaultIfEmpty(maxChangeVersion).Max();
                             changeList.Each(changeHandler);
                         }
 
-                        using (ConnectionOpener.Open(StringTable.Get(20666), null))
+                        using (OperationScope.Begin(StringTable.Get(20666), null))
                         {
                             // Wait for the previous batch's write before starting another, so two
                             // writes never work on the shared pending list at once.
@@ -169,7 +173,7 @@ internal partial class MigrationStartupService : IStartupService
                         // read and built while it runs; only one write is ever in flight, because
                         // the previous one was awaited just above.
                         writeTask = Task.Run(context.WriteChangesAsync, cancellationToken);
-                        activityScope = ConnectionOpener.Open(StringTable.Get(20614), null);
+                        activityScope = OperationScope.Begin(StringTable.Get(20614), null);
                     }
                 }
             }
@@ -180,7 +184,7 @@ internal partial class MigrationStartupService : IStartupService
                 activityScope?.Dispose();
             }
 
-            using (ConnectionOpener.Open(StringTable.Get(20666), null))
+            using (OperationScope.Begin(StringTable.Get(20666), null))
             {
                 // The last batch's write is still running when the loop ends and must finish
                 // before the final save reads the pending changes.
@@ -188,7 +192,7 @@ internal partial class MigrationStartupService : IStartupService
                     await writeTask.ConfigureAwait(false);
             }
 
-            using (ConnectionOpener.Open(StringTable.Get(20723), null))
+            using (OperationScope.Begin(StringTable.Get(20723), null))
             {
                 // Final save with the flag set to true, which flushes whatever the background
                 // writes left pending; the count it returns feeds the sequence increment below.
@@ -204,7 +208,7 @@ internal partial class MigrationStartupService : IStartupService
                 context.PendingCount = saved.Item1;
             }
 
-            ProgressReporter.Report(context.Progress, activityCount);
+            context.Progress(activityCount);
 
             // The change log range is updated only when at least one change was built; otherwise
             // the stored log stays as it was.
@@ -225,9 +229,9 @@ internal partial class MigrationStartupService : IStartupService
             if (context.PendingCount > 0)
             {
                 await targetCoreDatabase
-                    .IncrementSequenceAsync(
+                    .SetSequenceAsync(
                         transaction,
-                        PasswordStringResolver.Resolve(StringTable.Get(20565), context.ChangeLog.ChangeLog.Id, StringTable.Get(20551)),
+                        TargetCoreDatabase.GetContentSequenceName(context.ChangeLog.ChangeLog.Id),
                         context.PendingCount,
                         cancellationToken)
                     .ConfigureAwait(false);

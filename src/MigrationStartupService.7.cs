@@ -56,11 +56,11 @@ internal partial class MigrationStartupService : IStartupService
         {
             // Chunk ids start at firstChangeLogId + 1. With no chunks, firstChangeLogId is
             // returned unchanged.
-            await targetCoreDatabase.MigrateChangeLogs(transaction, folderName, ++changeLogIdMax,
+            await targetCoreDatabase.CreateContentRowAsync(transaction, folderName, ++changeLogIdMax,
                 bufferStorageValue.value, cancellationToken).ConfigureAwait(false);
 
             // Every chunk holds at least one change, so Last() has an element here.
-            await targetCoreDatabase.SaveFinishedAtTimelineId(transaction, folderName,
+            await targetCoreDatabase.CreateChangeRowAsync(transaction, folderName,
                 bufferStorageValue.values.Last().Id, changeLogIdMax, cancellationToken).ConfigureAwait(false);
 
             changeLogProcessedCount +=

@@ -11,7 +11,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
-using ManicTime.Client.Win.Migrator.Infrastructure.Performance;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage.AppSettings;
 using Shared.Storage.Databases.Sql;
 using Shared.Storage.QuickBooksSettings;
@@ -66,9 +66,9 @@ internal partial class MigrationStartupService : IStartupService
         this.targetCoreDatabase = targetCoreDatabase;
         this.deviceInfoReader = deviceInfoReader;
         // The local data database is opened from the connection string in the current settings
-        // snapshot, resolved against the working directory. It is taken once, at construction, so
+        // snapshot, resolved against the database directory. It is taken once, at construction, so
         // a later change to that setting does not reach this service.
-        sqlDatabase = databaseProvider.CreateContextDatabase(SqliteSqlDatabaseProvider.ParseInfo(globalAppSettings.GetSnapshot().Get<string>(AppSettingKey.LocalDataConnectionString), configuration.WorkingDirectory), null);
+        sqlDatabase = databaseProvider.CreateContextDatabase(SqliteSqlDatabaseProvider.ParseInfo(globalAppSettings.CreateSnapshot().Settings[AppSettingKey.LocalDataConnectionString] as string, globalAppSettings.CreateSnapshot().DatabaseDirectory), null);
         this.timelineService = timelineService;
         this.changeLogEntityKeyIndex = changeLogEntityKeyIndex;
         this.globalAppSettings = globalAppSettings;
@@ -94,7 +94,7 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private void ApplyTagShortcuts(ref DynamicSettings settings, CancellationToken cancellationToken)
     {
-        using (CustomTrace.Measure("MigrateService.MigrateTagShortcuts"))
+        using (OperationScope.Begin("MigrateService.MigrateTagShortcuts", null))
         {
             var tagShortcuts = TagShortcutMigrator.ConvertTagShortcuts(sourceDatabaseReader, cancellationToken);
             // An empty list leaves the settings as they were, so any tag shortcuts already present
@@ -110,7 +110,7 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private void ApplyPinnedTags(ref DynamicSettings settings, CancellationToken cancellationToken)
     {
-        using (CustomTrace.Measure("MigrateService.MigratePinnedTags"))
+        using (OperationScope.Begin("MigrateService.MigratePinnedTags", null))
         {
             var pinnedTags = sourceDatabaseReader.GetPinnedTags(cancellationToken);
             // Only null is skipped here, so an empty result is still written and replaces any

@@ -1,7 +1,4 @@
 // Placeholders for types that later issues write; each is deleted when its issue lands.
-namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core { public class TargetCoreDatabase { } }
-internal class MigrationStartupService : Oblatix.ManicTime.Shared.StartupServices.IStartupService
-{
-    public System.Threading.Tasks.Task<Oblatix.ManicTime.Shared.StartupServices.StartupServiceStartResult> StartAsync(System.Threading.CancellationToken c) => System.Threading.Tasks.Task.FromResult(Oblatix.ManicTime.Shared.StartupServices.StartupServiceStartResult.Continue);
-    public System.Threading.Tasks.Task StopAsync(System.Threading.CancellationToken c) => System.Threading.Tasks.Task.FromResult(0);
-}
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Server { public class SettingsServerDto { public bool IsComputerServer { get; set; } } }
+internal static class ServerSettingsMigration { public static System.Tuple<int?, ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Server.SettingsServerDto[]> MigrateServers(ManicTime.Client.Win.Migrator.Commands.Migrate.Source.SourceDatabaseReader sourceDb, IMigratorService migratorService, ManicTime.Client.Win.Migrator.Commands.Migrate.MigrationInfo migrationInfo, System.Threading.CancellationToken cancellationToken) => throw new System.NotImplementedException(); }
+internal class TagShortcutMigrator { public static object[] ConvertTagShortcuts(ManicTime.Client.Win.Migrator.Commands.Migrate.Source.SourceDatabaseReader sourceDatabaseReader, System.Threading.CancellationToken cancellationToken) => throw new System.NotImplementedException(); }

@@ -13,13 +13,14 @@ namespace Migrator.Tests
             {
                 var source = Path.Combine(program.DataDir, "ManicTime.sdf");
                 new SourceDatabase(source, "pass;word").Dispose();
+                var bytes = File.ReadAllBytes(source);
 
                 await program.MigrateAsync("-pass", "pass;word");
 
                 Assert.Contains("Starting migration", program.Output);
                 Assert.DoesNotContain("not a database", program.Output);
                 var copy = Path.Combine(program.TempDir, "ManicTime.sdf", "ManicTimeCore.db");
-                Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(copy));
+                Assert.Equal(bytes, File.ReadAllBytes(copy));
             }
         }
 

@@ -58,7 +58,7 @@ namespace Migrator.Tests
             var timeline = reader.GetTimelines(None).Single();
 
             Assert.Equal(new object[] { 3, 3, "ManicTime/Applications", "Apps", 2 },
-                new object[] { timeline.Id, timeline.TimelineId, timeline.Key, timeline.DisplayName, timeline.TypeOrder });
+                new object[] { timeline.Id, timeline.TimelineId, timeline.Key, timeline.DisplayName, timeline.DisplayOrder });
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Migrator.Tests
         {
             using (var program = new TestProgram())
             {
-                File.WriteAllBytes(Path.Combine(program.DataDir, "ManicTime.sdf"), new byte[0]);
+                new SourceDatabase(Path.Combine(program.DataDir, "ManicTime.sdf")).Dispose();
 
                 Assert.Equal(0, await program.MigrateAsync());
 

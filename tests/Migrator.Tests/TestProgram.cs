@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,6 +36,8 @@ namespace Migrator.Tests
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
+            // The flag is the process's: each run here starts as a new process would.
+            MigrationResult.Completed = false;
             try
             {
                 return await ArgumentParser.dfo(args, CancellationToken.None);

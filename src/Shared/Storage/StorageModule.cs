@@ -3,6 +3,7 @@ using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.Sqlite;
 using Shared.Storage.Sqlite.DocumentDb;
 using Shared.Storage.Sqlite.Sequences;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 
 namespace Shared.Storage
 {
@@ -18,6 +19,7 @@ namespace Shared.Storage
             builder.RegisterType<SqliteSqlDatabaseProvider>().AsSelf().As<ISqlTimelineDatabaseProvider>().SingleInstance();
             builder.RegisterType<SqliteDocumentDatabaseProvider>();
             builder.RegisterType<SqliteSequence>();
+            builder.RegisterType<ChangeLogEntityKeyIndexDatabase>().As<IChangeLogEntityKeyIndexDatabase>().SingleInstance();
         }
     }
 }

@@ -1,5 +1,6 @@
 using Autofac;
 using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.DeviceInformation;
 using Oblatix.ManicTime.Shared.StartupServices;
 
 namespace Oblatix.ManicTime.Shared
@@ -15,6 +16,7 @@ namespace Oblatix.ManicTime.Shared
             builder.RegisterType<StartupServiceController>().SingleInstance();
             builder.RegisterType<GlobalAppSettings>().SingleInstance();
             builder.RegisterType<TempFileHandler>().SingleInstance();
+            builder.RegisterType<DeviceInfoReader>().As<IDeviceInfoReader>().SingleInstance();
             builder.RegisterAssemblyTypes(ThisAssembly).AssignableTo<IStartupService>().AsSelf();
         }
     }

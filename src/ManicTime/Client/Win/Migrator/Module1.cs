@@ -174,6 +174,8 @@ namespace ManicTime.Client.Win.Migrator
                     Autofac.ResolutionExtensions.Resolve<Shared.Storage.Sqlite.Sequences.SqliteSequence>(_))));
 
             TargetCoreRegistrar.dea(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core.TargetCoreDatabase>(builder));
+            // The target core database also creates the timelines' change logs.
+            Autofac.RegistrationExtensions.Register<Shared.Storage.Timelines.ITimelineService>(builder, _ => Autofac.ResolutionExtensions.Resolve<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core.TargetCoreDatabase>(_));
             StatisticsRegistrar.dec(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics.StatisticsDatabase>(builder));
 
             TimesheetRegistrar.dee(Autofac.RegistrationExtensions.RegisterType<Shared.Storage.Timesheets.TimesheetDatabase>(builder));

@@ -9,6 +9,8 @@ namespace Oblatix.ManicTime.Shared.AppSettings
         public const string DataDirectory = "DataDirectory";
         public const string DatabaseDirectory = "DatabaseDirectory";
         public const string LocalDataConnectionString = "DatabasePath";
+        public const string TagShortcuts = "TagShortcuts";
+        public const string PinnedTags = "PinnedTags";
     }
 
     public interface IGlobalAppSettingsSnapshot

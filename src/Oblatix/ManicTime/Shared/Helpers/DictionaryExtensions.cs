@@ -11,5 +11,14 @@ namespace Oblatix.ManicTime.Shared.Helpers
         {
             return dictionary.TryGetValue(key, out var value) ? value : default(TValue);
         }
+
+        /// <summary>
+        /// Adds each entry; a key already present throws.
+        /// </summary>
+        public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> entries)
+        {
+            foreach (var entry in entries)
+                dictionary.Add(entry.Key, entry.Value);
+        }
     }
 }

@@ -77,8 +77,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
             using (OperationScope.Begin("Copying source database", null))
             {
-                // Progress is sized by the source file length in bytes and scaled to 100 steps.
-                var progress = _progressReport.GetReporter(new FileInfo(_sourceDbPath).Length, 100);
+                // Progress is sized by the source file length in bytes; the copy takes the first 5%,
+                // the migration the other 95.
+                var progress = _progressReport.GetReporter(new FileInfo(_sourceDbPath).Length, 5);
 
                 if (!Directory.Exists(Path.GetDirectoryName(_sourceCopyPath)))
                 {

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Oblatix.ManicTime.Shared.Helpers;
+using Shared.Storage.Timelines.ChangeLogs;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -54,6 +57,31 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
       _startTime = startTime;
       _endTime = endTime;
       _textData = textData;
+    }
+
+    /// <summary>
+    /// The activity's values in the timeline's change log: its group and group list by their
+    /// change ids, which must be written first, its name (the group's when it has none of its own)
+    /// and the values of its text data.
+    /// </summary>
+    public EntityValues CreateValues(string timelineKey, Dictionary<int, string> names, Dictionary<int, int> groupChangeIds,
+      Dictionary<int, int> groupListChangeIds, Dictionary<int, int> activityChangeIds)
+    {
+      var values = new EntityValues { { "StartTime", StartTime }, { "EndTime", EndTime } };
+      values["Name"] = DisplayName ?? (GroupId.HasValue ? names.GetValueOrDefault(GroupId.Value) : null);
+      if (GroupId.HasValue)
+      {
+        values["GroupId"] = groupChangeIds[GroupId.Value];
+      }
+      if (GroupListId.HasValue)
+      {
+        values["GroupListId"] = groupListChangeIds[GroupListId.Value];
+      }
+      foreach (var value in SourceEntityTextDataHelper.GetMappedValuesFromTextData(TextData, activityChangeIds))
+      {
+        values[value.Key] = value.Value;
+      }
+      return values;
     }
   }
 

@@ -1,3 +1,5 @@
+using Shared.Storage.Timelines.ChangeLogs;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -39,6 +41,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             this.displayName = displayName;
             this.color = color;
             this.key = key;
+        }
+
+        /// <summary>
+        /// The folder's values in the timeline's change log.
+        /// </summary>
+        public EntityValues CreateValues(string timelineKey)
+        {
+            return new EntityValues { { "Key", Key }, { "Name", DisplayName }, { "Color", Color } };
         }
     }
 }

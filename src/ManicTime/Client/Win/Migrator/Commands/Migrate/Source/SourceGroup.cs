@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Shared.Storage.Timelines.ChangeLogs;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -78,6 +81,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public SourceGroup WithoutFolder()
         {
             return new SourceGroup(GroupId, DisplayName, Color, Icon16, Icon32, null, TextData, Key, DeleteWhenNotUsed, SkipColor);
+        }
+
+        /// <summary>
+        /// The group's values in the timeline's change log; FolderId is the change id of its
+        /// folder, which must be written first.
+        /// </summary>
+        public EntityValues CreateValues(Dictionary<int, int> folderChangeIds)
+        {
+            var values = new EntityValues { { "Key", Key }, { "Name", DisplayName }, { "Color", Color } };
+            if (FolderId.HasValue)
+                values["FolderId"] = folderChangeIds[FolderId.Value];
+            return values;
         }
     }
 }

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
+using Shared.Storage.Timelines.ChangeLogs;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -38,6 +42,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             this.deleteWhenNotUsed = deleteWhenNotUsed;
             this.color = color;
             this.groupIds = groupIds;
+        }
+
+        /// <summary>
+        /// The group list's values in the timeline's change log: GroupIds are the change ids of
+        /// its groups, which must be written first.
+        /// </summary>
+        public EntityValues CreateValues(Dictionary<int, int> groupChangeIds)
+        {
+            return new EntityValues { { "GroupIds", GroupIds.Select(x => groupChangeIds[x]).ToArray() }, { "Color", Color } };
         }
     }
 }

@@ -1,4 +1,5 @@
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -31,9 +32,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public int Id { get => timelineId; private set => timelineId = value; }
         public string Key { get; private set; }
         /// <summary>
-        /// The timeline's sort order.
+        /// Application timelines come first: the timelines after them refer to their activities.
         /// </summary>
-        public int TypeOrder { get => displayOrder; }
+        public int TypeOrder { get => GetSchemaName() == ChangeLogSchemas.Application.Name ? 0 : 1; }
 
         // Columns of the reader's query, which Dapper writes under their own names.
         private string ObjectKey { set => Key = value; }
@@ -43,6 +44,21 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         private SourceTimeline()
         {
         }
+
+        /// <summary>
+        /// The type of the timeline's data. The reader's query gives the type only as the
+        /// timeline's ObjectKey, so Key stands in when TypeName is not known.
+        /// </summary>
+        public string GetSchemaName() => TypeName ?? Key;
+
+        public string GetSourceAddress() => SourceAddress;
+
+        /// <summary>
+        /// The source type names the plugin that fills the timeline; null for a plain timeline.
+        /// </summary>
+        public string GetPluginKey() => SourceTypeName;
+
+        public string GetTextData() => TextData;
 
         public SourceTimeline(
             int timelineId,

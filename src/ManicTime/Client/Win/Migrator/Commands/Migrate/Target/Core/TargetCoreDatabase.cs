@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using ManicTime.Client.Win.Migrator.Infrastructure;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Services;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.Databases;
@@ -22,7 +23,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             string changeLogKey,
             CancellationToken cancellationToken)
         {
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(GetChangeLogAsync), null))
             {
                 var logs = await _documentDatabase.GetAsync<ChangeLogDto>(transaction, DocumentQuery.All
                     .ForPartitions(changeLogKey),
@@ -38,7 +39,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             SqlChangeLog changeLog,
             CancellationToken cancellationToken)
         {
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(UpdateChangeLogAsync), null))
             {
                 // The returned log comes from what UpdateAsync gives back, not from the object
                 // passed in.
@@ -52,7 +53,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         {
             // The task is returned rather than awaited, so the span ends when the write starts,
             // not when it finishes. The same holds for the other non-async methods here.
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(CreateEnvironmentDocumentAsync), null))
             {
                 return _documentDatabase.CreateAsync(transaction, new EnvironmentDocument
                     {
@@ -73,22 +74,19 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
                 out var sharedTimelineId, out var timelineState, out var metadata))
                 return Task.FromResult<ViewTimeline>(null);
 
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(CreateViewTimelineAsync), null))
             {
-                // An empty WriteAccess is stored as null, so an empty value and a missing one end
-                // up the same in the new document.
                 var timeline = new ViewTimeline()
                 {
-                    Type = sourceTimeline.TimelineType,
-                    Name = timelineName,
-                    State = timelineState,
-                    ReadAccess = sourceTimeline.ReadAccess,
-                    WriteAccess = string.IsNullOrEmpty(sourceTimeline.WriteAccess) ? null : sourceTimeline.WriteAccess,
-                    AdminAccess = sourceTimeline.AdminAccess,
-                    OwnerEnvironment = sourceTimeline.OwnerEnvironment,
-                    OwnerUser = sharedTimelineId,
-                    Shared = sourceTimeline.Shared,
-                    Metadata = metadata,
+                    TimelineKey = timelineName,
+                    SchemaName = timelineState,
+                    BaseSchemaName = sourceTimeline.GenericTypeName,
+                    DisplayName = sourceTimeline.DisplayName,
+                    DisplayOrder = sourceTimeline.DisplayOrder,
+                    SourceType = sourceTimeline.SourceTypeName,
+                    SourceAddress = sharedTimelineId,
+                    UpdateInterval = sourceTimeline.UpdateInterval,
+                    Properties = metadata,
                 };
 
                 return _documentDatabase.CreateAsync(transaction, timeline, cancellationToken);
@@ -98,7 +96,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         public Task CreateContentRowAsync(IDatabaseTransaction transaction, string changeLogKey, int contentId,
             byte[] content, CancellationToken cancellationToken)
         {
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(CreateContentRowAsync), null))
             {
                 // Each change log key has its own content table. Its rows are keyed by contentId,
                 // which CreateChangeRowAsync refers to.
@@ -118,7 +116,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             int contentId,
             CancellationToken cancellationToken)
         {
-            using (MigratorEventSource.Log.CreateSpan())
+            using (OperationScope.Begin(nameof(CreateChangeRowAsync), null))
             {
                 // Only the table name is put into the SQL text; the sequence and content id go in
                 // as parameters.

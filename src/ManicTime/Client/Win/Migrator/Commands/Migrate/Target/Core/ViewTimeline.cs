@@ -10,7 +10,6 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ExchangeConv
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ExchangeCalendar;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.AutoTagTimeline;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Core;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.OutlookCalendar;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.GoogleCalendar;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.Moves;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Core;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.GoogleCalendar;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure.Database;

@@ -1,6 +1,5 @@
 using System.Linq;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Core;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure.Database;
 
@@ -32,12 +31,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTi
 
 			if (int.TryParse(addressSplit[0], out var serverTimelineId))
 			{
-				if (migrationInfo.ServerIdToKeyMap.TryGetValue(serverTimelineId, out var serverTimelineKey))
+				if (migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(serverTimelineId, out var serverTimelineKey))
 				{
 					var targetKey = addressSplit[1];
 					timelineKey = targetKey;
 					// This guard keeps target timeline keys unique across the migration.
-					if (!migrationInfo.TargetTimelines.Any(v => v.TimelineKey == targetKey))
+					if (!migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(v => v.TimelineKey == targetKey))
 					{
 						sourceAddress = $"{serverTimelineKey}:{timelineKey}";
 					}

@@ -1,0 +1,32 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Shared.Storage.Databases;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
+
+namespace Shared.Storage.Timelines
+{
+    /// <summary>
+    /// A timeline's change log: Id is the change log's key, TimelineKey the schema that its
+    /// entities are written and keyed by.
+    /// </summary>
+    public class Timeline
+    {
+        public Timeline(string id, ChangeLogSchema timelineKey)
+        {
+            Id = id;
+            TimelineKey = timelineKey;
+        }
+
+        public string Id { get; }
+
+        public ChangeLogSchema TimelineKey { get; }
+    }
+
+    public interface ITimelineService
+    {
+        /// <summary>
+        /// Creates the change log of the view timeline with the key given, empty, with a new key.
+        /// </summary>
+        Task<Timeline> CreateTimelineAsync(IDatabaseTransaction transaction, string viewTimelineKey, string schemaName, CancellationToken cancellationToken);
+    }
+}
