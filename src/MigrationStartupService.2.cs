@@ -91,7 +91,7 @@ internal partial class MigrationStartupService : IStartupService
                 // below, whose First call would otherwise throw on a missing key.
                 var displayKeys = keys
                     .Where(key => countedFolders.Values.All(f => f.Key != key))
-                    .Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash)
+                    .Select(key => DocumentFolderKeys.GetDisplayKeyFromKeyHash(DocumentFolderKeys.GetKeyHashFromKey(key)))
                     .ToArray();
 
                 if (displayKeys.Any())
@@ -122,7 +122,7 @@ internal partial class MigrationStartupService : IStartupService
                 var countedGroupIds = sourceDatabaseReader.GetGroups(keys, cancellationToken).ToDictionary(g => g.Id);
                 var displayKeys = keys
                     .Where(key => countedGroupIds.Values.All(g => g.Key != key))
-                    .Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
+                    .Select(key => ComputerUsageKeys.GetDisplayKeyFromKeyHash(ComputerUsageKeys.GetKeyHashFromKey(key)))
                     .ToArray();
 
                 if (displayKeys.Any())

@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Principal;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Dapper;
+using ManicTime.Client.Win.Migrator;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.GoogleCalendar;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTimeline;
+using ManicTime.Client.Win.Migrator.Infrastructure;
+using Mono.Data.Sqlite;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.StartupServices;
+using Shared.Storage.Databases.Sql.Timelines;
+using Xunit;
+
+namespace Migrator.Tests
+{
+    public class MigrationTests
+    {
+        private const string Activity = "INSERT INTO Activity (Id, StartTime, EndTime, TimelineId) VALUES (@Id, '2020-01-01 10:00:00', '2020-01-01 11:00:00', @TimelineId)";
+
+        [Fact]
+        public async Task Each_timeline_becomes_a_view_timeline_with_its_key_schema_name_and_order()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert("INSERT INTO Timeline (Id, ObjectKey, Name, SortOrder) VALUES (1, 'Application', 'Apps', 2), (2, 'Calendar', 'Work', 5)");
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                    Assert.Equal(new[] { "Application Application Apps 2  ", "Calendar Calendar Work 5  " }, Documents(target, "ViewTimeline")
+                        .Select(x => $"{x["TimelineKey"]} {x["SchemaName"]} {x["DisplayName"]} {x["DisplayOrder"]} {x["SourceAddress"]} {x["Properties"]}"));
+            }
+        }
+
+        [Fact]
+        public void Plugin_timelines_take_their_key_address_and_properties_from_their_plugin_helper()
+        {
+            // The helpers are called directly: the source query reads no plugin key, and the plugins
+            // are told apart by the hashes of their hidden names.
+            var info = new MigrationInfo();
+            info.SourceServerIdToTargetServerIdMap[12] = "server";
+            var timeline = new SourceTimeline(5, "Tags", "Shared", 0, null, "plugin", "12:abc", 0, null);
+
+            Assert.True(ServerTimelineHelper.MigrateTargetValues(timeline, out var key, out var address, info));
+            Assert.Equal(new[] { "abc", "server:abc" }, new[] { key, address });
+            info.SourceTimelineIdToTargetTimelineMap[1] = new ViewTimeline { TimelineKey = "abc" };
+            Assert.False(ServerTimelineHelper.MigrateTargetValues(timeline, out key, out address, info));
+
+            Assert.True(GoogleCalendarHelper.MigrateTargetValues("{\"AccountEmail\":\"a@b.c\",\"Title\":\"Work\"}", out key, out var properties));
+            Assert.Equal(new[] { "a@b.c", "Work", "a@b.c" }, new[] { key, properties["CalendarName"], properties["AccountEmail"] });
+
+            Assert.True(TimelinePluginsHelper.MigrateTargetValues(timeline, "key", info, out key, out address, out var schema, out properties));
+            Assert.Equal(new[] { "key", "12:abc", "Tags" }, new[] { key, address, schema });
+            Assert.Null(properties);
+        }
+
+        [Fact]
+        public async Task Each_timeline_with_activities_gets_a_change_log_of_its_folders_groups_and_activities_once_each_in_order()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                {
+                    source.Insert(@"INSERT INTO Timeline (Id, ObjectKey, Name, SortOrder) VALUES (1, 'ComputerUsage', 'Usage', 1), (2, 'Application', 'Apps', 2), (3, 'Calendar', 'Empty', 3);
+                        INSERT INTO Folder (Id, ObjectKey, Name, TimelineId) VALUES (10, 'usage', 'Usage', 1), (11, 'other', 'Other', 1);
+                        INSERT INTO [Group] (Id, ObjectKey, Name, FolderId) VALUES (100, 'ManicTime/Active', 'Active', 10), (101, 'ManicTime/Away', 'Away', 10),
+                          (102, 'ManicTime/SessionLocked', 'Locked', 10), (103, 'ManicTime/PowerOff', 'Off', 10)");
+                    source.Insert(Activity, new { Id = 1, TimelineId = 1 });
+                    source.Insert(Activity, Enumerable.Range(1000, 120).Select(x => new { Id = x, TimelineId = 2 }));
+                }
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    // The application timeline's change log is written first; the empty timeline
+                    // gets none.
+                    var logs = Documents(target, "ChangeLogDto");
+                    Assert.Equal(new[] { "Application 120", "ComputerUsage 7" }, logs.Select(x => $"{x["ViewTimelineKey"]} {x["LastChangeId"]}"));
+
+                    var usage = Changes(target, (string)logs[1]["Id"]);
+                    Assert.Equal(new[] { "Folder usage ", "Group ManicTime/Active 1", "Group ManicTime/Away 1", "Group ManicTime/SessionLocked 1",
+                            "Group ManicTime/PowerOff 1", "Folder other ", "Activity  " },
+                        usage.Select(x => $"{x["EntityType"]} {x["Values"]["Key"]} {x["Values"]["FolderId"]}"));
+                    var applications = Changes(target, (string)logs[0]["Id"]);
+                    Assert.Equal(Enumerable.Range(1, 120), applications.Select(x => (int)x["Id"]));
+                    Assert.All(applications, x => Assert.Equal("EventChange", (string)x["Kind"]));
+
+                    foreach (var changes in new[] { usage, applications })
+                    {
+                        Assert.Equal(Enumerable.Range(1, changes.Length), changes.Select(x => (int)x["Id"]));
+                        Assert.Equal(changes.Select(x => (long)x["Sequence"]).OrderBy(x => x), changes.Select(x => (long)x["Sequence"]));
+                    }
+
+                    // Each change log's sequence stands at its last content row: a chunk of 100
+                    // changes, then one row each for the last 20.
+                    Assert.Equal(new[] { 21L, 7L }, logs.Select(x => target.QuerySingle<long>(
+                        $"select Value from MTSequence where Name = @Name and Value = (select max(Id) from {EntityNameHelper.GetContentTableName((string)x["Id"])})",
+                        new { Name = TargetCoreDatabase.GetContentSequenceName((string)x["Id"]) })));
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(false, "someone", true)]
+        [InlineData(true, "someone", false)]
+        [InlineData(true, null, true)]
+        public async Task Database_settings_reach_the_target_and_the_user_name_the_settings_unless_it_is_another_windows_user(bool useWindowsUser, string userName, bool copied)
+        {
+            userName = userName ?? WindowsIdentity.GetCurrent().Name;
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert("INSERT INTO Setting (Name, Value) VALUES ('settings', @Value)", new
+                    {
+                        Value = JsonConvert.SerializeObject(new { DatabaseId = "d", UserName = userName, UseWindowsUser = useWindowsUser, Settings = new { WeekStart = 1 } })
+                    });
+
+                // The program's services with their own settings source, to read the settings after
+                // the run.
+                var settings = new MigratorSettingsSourceSource(new DynamicSettings()
+                    .Set(AppSettingKey.DataDirectory, program.DataDir)
+                    .Set(AppSettingKey.DatabaseDirectory, program.TempDir));
+                var services = new ApplicationConfigurator()
+                    .WithInstance(settings, typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
+                    .WithInstance(new StartupServiceRegistry().AddMigrateCommandStartupServices(), typeof(IStartupServiceRegistry))
+                    .Configure();
+                Assert.Equal(StartupServiceStartResult.Continue, await services.Resolve<StartupServiceController>().Start(CancellationToken.None));
+
+                Assert.Equal(copied ? userName : null, settings.Settings[StringTable.Get(21389)]);
+                using (var target = Open(Path.Combine(program.TempDir, "ManicTimeCore.db", "ManicTimeCore.db")))
+                    Assert.Equal(1, (int)Documents(target, "DatabaseSettings").Single()["Settings"]["WeekStart"]);
+            }
+        }
+
+        [Theory]
+        [InlineData]
+        [InlineData("-sourceDatabaseFile", "Old.sdf")]
+        public async Task A_migration_ends_at_100_percent_with_the_target_in_the_data_directory_and_deletes_only_a_default_source(params string[] args)
+        {
+            using (var program = new TestProgram())
+            {
+                var sourcePath = Path.Combine(program.DataDir, args.Length == 0 ? "ManicTime.sdf" : args[1]);
+                using (var source = Source(program, sourcePath))
+                    source.Insert("INSERT INTO Timeline (Id, ObjectKey, Name, SortOrder) VALUES (1, 'Application', 'Apps', 1)").Insert(Activity, new { Id = 1, TimelineId = 1 });
+
+                Assert.Equal(0, await program.MigrateAsync(args));
+
+                var files = new List<string> { Path.Combine(program.DataDir, "ManicTimeCore.db") };
+                if (args.Length > 0)
+                    files.Add(sourcePath);
+                Assert.Equal(files.OrderBy(x => x), Directory.GetFiles(program.DataDir).OrderBy(x => x));
+                var percentages = Regex.Matches(program.Output, @"(\d+)% - migrated").Cast<Match>().Select(x => int.Parse(x.Groups[1].Value)).ToArray();
+                Assert.Equal(100, percentages.Last());
+                Assert.Equal(percentages.OrderBy(x => x), percentages);
+            }
+        }
+
+        [Fact]
+        public async Task A_failed_migration_names_the_missing_critical_key_and_leaves_no_target_in_the_data_directory()
+        {
+            using (var program = new TestProgram())
+            {
+                var sourcePath = Path.Combine(program.DataDir, "ManicTime.sdf");
+                using (var source = Source(program, sourcePath))
+                    source.Insert("INSERT INTO Timeline (Id, ObjectKey, Name) VALUES (1, 'Document', 'Documents'); INSERT INTO Folder (Id, ObjectKey, Name) VALUES (2, 'File', 'Files')")
+                        .Insert(Activity, new { Id = 1, TimelineId = 1 });
+
+                Assert.Equal(1, await program.MigrateAsync());
+
+                Assert.Contains("following keys 'Web Site'", program.Output);
+                Assert.Equal(new[] { sourcePath }, Directory.GetFiles(program.DataDir));
+            }
+        }
+
+        private static SourceDatabase Source(TestProgram program, string name)
+        {
+            return new SourceDatabase(Path.Combine(program.DataDir, name));
+        }
+
+        private static SqliteConnection Open(string path)
+        {
+            var connection = new SqliteConnection($"Data Source={path};FailIfMissing=True");
+            connection.Open();
+            return connection;
+        }
+
+        private static JObject[] Documents(SqliteConnection target, string name)
+        {
+            return target.Query<string>("select Data from Document where Name = @Name order by Key", new { Name = name }).Select(JObject.Parse).ToArray();
+        }
+
+        /// <summary>
+        /// The changes of the change log, from its content rows in the order of its sequence.
+        /// </summary>
+        private static JToken[] Changes(SqliteConnection target, string changeLogKey)
+        {
+            return target.Query<string>($"select cast(Content as text) from {EntityNameHelper.GetContentTableName(changeLogKey)} join {EntityNameHelper.GetChangeTableName(changeLogKey)} on ContentId = Id order by Sequence")
+                .SelectMany(JArray.Parse).ToArray();
+        }
+    }
+}
