@@ -1,4 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -30,6 +34,48 @@ namespace Migrator.Tests
                 Assert.Contains("ManicTime.sdf is missing - nothing to migrate", program.Output);
                 Assert.Empty(Directory.GetFileSystemEntries(program.DataDir));
                 Assert.False(Directory.Exists(program.TempDir));
+            }
+        }
+
+        [Fact]
+        public void Ctrl_C_stops_the_migration_through_the_token_and_prints_the_exit_code_and_elapsed_time()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = new SourceDatabase(Path.Combine(program.DataDir, "ManicTime.sdf")))
+                    source.Insert(@"INSERT INTO Timeline (Id, ObjectKey, Name) VALUES (1, 'Application', 'Apps');
+                        INSERT INTO Activity (Id, StartTime, EndTime, TimelineId)
+                        WITH RECURSIVE n(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM n WHERE x < 300000)
+                        SELECT x, '2020-01-01 10:00:00', '2020-01-01 11:00:00', 1 FROM n");
+
+                // Mono turns Ctrl+C into Console.CancelKeyPress only on a terminal, so the program
+                // runs on one made by script, and Ctrl+C is typed into it.
+                var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ManicTime.Client.Win.Migrator.exe");
+                var start = new ProcessStartInfo("script", $"-qec \"mono '{exe}' migrate -dataDir '{program.DataDir}' -tempDir '{program.TempDir}'\" /dev/null")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                };
+                var output = new StringBuilder();
+                using (var process = Process.Start(start))
+                {
+                    process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+                    process.BeginOutputReadLine();
+                    for (var i = 0; i < 600 && !output.ToString().Contains("Starting migration"); i++)
+                        Thread.Sleep(50);
+                    process.StandardInput.Write("\u0003");
+                    process.StandardInput.Flush();
+                    Assert.True(process.WaitForExit(60000));
+                    process.WaitForExit();
+
+                    Assert.Equal(1, process.ExitCode);
+                }
+
+                Assert.Contains("canceled.", output.ToString());
+                Assert.Contains("Elapsed time: ", output.ToString());
+                Assert.Contains("Exit code: 1", output.ToString());
+                Assert.False(File.Exists(Path.Combine(program.DataDir, "ManicTimeCore.db")));
             }
         }
     }
