@@ -29,7 +29,8 @@ internal partial class MigrationStartupService : IStartupService
     {
         // NEXT ISSUE: the settings step (MigrateServerSettings, which fills the server map that the
         // timelines read, ApplyVersionSetting, ApplyTagShortcuts, ApplyPinnedTags, then
-        // settingsDatabase) and the QuickBooks and last-active-tag steps start here.
+        // settingsDatabase) and the QuickBooks step start here.
+        await MigrateLastActiveTagAsync(cancellationToken).ConfigureAwait(false);
         using (var transaction = await sqlDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
         {
             await targetCoreDatabase.CreateEnvironmentDocumentAsync(transaction, deviceInfoReader.GetEnvironmentId(), cancellationToken).ConfigureAwait(false);
@@ -85,17 +86,20 @@ internal partial class MigrationStartupService : IStartupService
 
                 await changeLogEntityKeyIndex.SaveAsync(transaction, migrated.Item1.Id, migrated.Item2, cancellationToken).ConfigureAwait(false);
                 transaction.Commit();
+                migrationInfo.TimelineIdMap[sourceTimeline.Id] = timeline.Id;
+                migrationInfo.Timelines[sourceTimeline.Id] = new MigratedTimeline(timeline.Id,
+                    migrationInfo.SourceTimelineIdToTargetTimelineMap[sourceTimeline.Id].TimelineKey, sourceTimeline.DisplayName, sourceTimeline.GetSchemaName());
             }
         }
 
-        // NEXT ISSUE: the recent-search, tag-source and timesheet steps start here; they read the
-        // timeline maps.
+        // NEXT ISSUE: the recent-search and tag-source steps start here; they read the timeline
+        // maps.
+        await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
     }
 
     private Task ReportStatisticsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        // NEXT ISSUE: the statistics step starts here.
-        return Task.FromResult(0);
+        return MigrateStatisticsAsync(migrationInfo, cancellationToken);
     }
 
     /// <summary>

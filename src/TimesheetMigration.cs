@@ -30,29 +30,31 @@ static class TimesheetMigration
     {
         var timeSheet = new Timesheet();
 
-        var sourceTimeSheetView = sourceTimeSheet.View;
+        var sourceTimeSheetView = sourceTimeSheet.DateRangeViewSave;
 
         // A missing view gives a null type, stored as -1; the start and end offsets then stay
         // null.
-        int? dateRangeType = (int?) sourceTimeSheetView?.Type;
+        int? dateRangeType = (int?) sourceTimeSheetView?.DateRangeType;
         timeSheet.DateRangeType = dateRangeType.HasValue ? dateRangeType.Value : -1;
 
-        timeSheet.DateRangeStart = sourceTimeSheetView?.StartOffset.ToString();
-        timeSheet.DateRangeEnd = sourceTimeSheetView?.EndOffset.ToString();
+        timeSheet.DateRangeStart = sourceTimeSheetView?.From.ToString();
+        timeSheet.DateRangeEnd = sourceTimeSheetView?.To.ToString();
 
         timeSheet.ExclusionType = (int) sourceTimeSheet.ExclusionType;
-        timeSheet.ExcludedTagsFilterType = sourceTimeSheet.ExcludedTagsFilter.FilterType;
-        timeSheet.ExcludedProjects = sourceTimeSheet.ExcludedTagsFilter.Projects;
-        timeSheet.ExcludedTags = string.Join(",", sourceTimeSheet.ExcludedTagsFilter.TagIds);
+        // The excluded tags, the tagging and the filter may each be null, as may their lists; a
+        // missing one gives the defaults.
+        timeSheet.ExcludedTagsFilterType = sourceTimeSheet.ExcludedTagsFilter?.FilterType ?? 0;
+        timeSheet.ExcludedProjects = sourceTimeSheet.ExcludedTagsFilter?.Projects;
+        timeSheet.ExcludedTags = string.Join(",", sourceTimeSheet.ExcludedTagsFilter?.TagIds ?? new string[0]);
 
         // Entries that neither parser accepts are dropped, so the joined list can be shorter than
         // the source list, and empty when nothing maps.
-        timeSheet.ManualEntries = string.Join(",", SerializeManualEntries(sourceTimeSheet.Tagging.ManuallyPlacedTags, migrationInfo));
+        timeSheet.ManualEntries = string.Join(",", SerializeManualEntries(sourceTimeSheet.Tagging?.ManuallyPlacedTags ?? new string[0], migrationInfo));
 
-        timeSheet.Filtering = sourceTimeSheet.Filter.Enabled;
-        timeSheet.FilterShowEntries = sourceTimeSheet.Filter.ShowEntries;
-        timeSheet.FilterMinimumDurationUnit = (int) sourceTimeSheet.Filter.MinimumDurationUnit;
-        timeSheet.FilterMinimumDurationValue = sourceTimeSheet.Filter.MinimumDurationValue;
+        timeSheet.Filtering = sourceTimeSheet.Filter?.Enabled ?? false;
+        timeSheet.FilterShowEntries = sourceTimeSheet.Filter?.ShowEntries ?? false;
+        timeSheet.FilterMinimumDurationUnit = sourceTimeSheet.Filter?.MinimumDurationUnit ?? 0;
+        timeSheet.FilterMinimumDurationValue = sourceTimeSheet.Filter?.MinimumDurationValue ?? 0;
         timeSheet.NumberOfDays = sourceTimeSheet.NumberOfDays;
         timeSheet.ShowUntagged = !sourceTimeSheet.HideUntagged;
         timeSheet.EntryHeight = sourceTimeSheet.EntryHeight;

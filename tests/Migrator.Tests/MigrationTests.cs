@@ -186,6 +186,79 @@ namespace Migrator.Tests
             }
         }
 
+        [Fact]
+        public async Task Timesheets_reach_the_target_with_placed_tags_rewritten_to_the_migrated_timelines_and_the_others_dropped()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert(@"INSERT INTO Timeline (Id, ObjectKey, Name) VALUES (1, 'Application', 'Apps'), (2, 'Calendar', 'Work');
+                        INSERT INTO TimeSheet VALUES ('{""NumberOfDays"":7,""Tagging"":{""ManuallyPlacedTags"":[""1,Code,0"",""2,Home,0"",""1""]}}'), ('{""Name"":""Plain""}')")
+                        .Insert(Activity, new { Id = 1, TimelineId = 1 });
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    // Only the application timeline has activities, so only it has a change log.
+                    var changeLog = (string)Documents(target, "ChangeLogDto").Single()["Id"];
+                    Assert.Equal(new[] { $"7 {changeLog},Code,Application", "0 " },
+                        Documents(target, "Timesheet").Select(x => $"{x["NumberOfDays"]} {x["ManualEntries"]}"));
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task The_last_stopwatch_tag_timer_durations_and_pomodoro_tags_reach_the_target_when_the_source_has_them(bool present)
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    if (present)
+                        source.Insert(@"INSERT INTO Setting VALUES ('last_stopWatch', '{""LastTags"":[""a""],""LastNotes"":""n""}'),
+                              ('last_timer', '{""LastTimerDurationList"":[{""Key"":""k"",""Value"":""00:25:00""}]}');
+                            INSERT INTO ClientOptionValue VALUES ('PomodoroLastUsed', '{""LastWorkTags"":[""w""],""LastWorkNotes"":""wn"",""LastBreakTags"":[""b""],""LastBreakNotes"":""bn""}')");
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                    Assert.Equal(present ? new[]
+                        {
+                            @"{""Tags"":[""a""],""Notes"":""n""}",
+                            @"{""DurationList"":[{""Key"":""k"",""Value"":""00:25:00""}]}",
+                            @"{""WorkTag"":{""Tags"":[""w""],""Notes"":""wn""},""BreakTag"":{""Tags"":[""b""],""Notes"":""bn""}}",
+                        } : new string[0],
+                        new[] { "LastStopwatchTag", "LastTimerDurations", "LastPomodoroTag", "LastActiveTagController" }
+                            .SelectMany(x => target.Query<string>("select Data from Document where Name = @x", new { x })));
+            }
+        }
+
+        [Fact]
+        public async Task A_statistics_group_becomes_one_document_holding_its_statistics_with_their_group_and_folder_keys()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert(@"INSERT INTO Folder (Id, ObjectKey, Name) VALUES (10, 'work', 'Work'), (11, 'fun', 'Fun');
+                        INSERT INTO [Group] (Id, ObjectKey, Name, FolderId) VALUES (100, 'code', 'Code', 10), (101, 'mail', 'Mail', 10);
+                        INSERT INTO StatisticsGroup (Id, Name) VALUES (7, 'Mine');
+                        INSERT INTO Statistics (Id, ObjectKey, StatisticsGroupId) VALUES (70, 'one', 7), (71, 'two', 7);
+                        INSERT INTO GroupStatisticsGroup VALUES (1, 70, 100, NULL), (2, 70, NULL, 11), (3, 71, 101, NULL), (4, 71, 100, NULL)");
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    var group = target.Query<string>("select Data from Document").Select(JObject.Parse).Single(x => x["StatisticsGroupId"] != null);
+                    Assert.Equal("Mine", group["Name"]);
+                    Assert.Equal(new[] { "one code fun", "two mail code " }, group["Statistics"].Select(x =>
+                        $"{x["Key"]} {string.Join(" ", x["GroupKeys"].Select(k => k["Key"]))} {string.Join(" ", x["FolderKeys"])}"));
+                }
+            }
+        }
+
         private static SourceDatabase Source(TestProgram program, string name)
         {
             return new SourceDatabase(Path.Combine(program.DataDir, name));

@@ -22,6 +22,9 @@ CREATE TABLE [Group] (Id INT, ObjectKey NVARCHAR(100), Guid NVARCHAR(36), Name N
 CREATE TABLE GroupList (Id INT, ObjectKey NVARCHAR(100), Guid NVARCHAR(36), Name NVARCHAR(100), Description NTEXT);
 CREATE TABLE Activity (Id INT, ObjectKey NVARCHAR(100), Guid NVARCHAR(36), StartTime DATETIME, EndTime DATETIME, TimelineId INT);
 CREATE TABLE TimeSheet (Data NTEXT);
+CREATE TABLE StatisticsGroup (Id INT, Name NVARCHAR(100), StartTime DATETIME, EndTime DATETIME, SobIds NTEXT, ActivityIds NTEXT, TimelineId INT);
+CREATE TABLE Statistics (Id INT, ObjectKey NVARCHAR(100), Guid NVARCHAR(36), Name NVARCHAR(100), AllowMultiselect BIT, StatisticsGroupId INT, TimelineId INT);
+CREATE TABLE GroupStatisticsGroup (GroupStatisticsGroupId INT, GroupStatisticsId INT, GroupId INT, FolderId INT);
 CREATE TABLE TagShortcut (Data NTEXT);
 CREATE TABLE TagSourceInstance (TimelineID INT, TagSourceInstanceTypeID INT, Data NTEXT);
 CREATE TABLE TagSourceInstanceDocument (Document NTEXT, TagSource INT, Id BIGINT);

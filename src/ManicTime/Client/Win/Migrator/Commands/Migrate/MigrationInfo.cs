@@ -22,6 +22,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         private readonly Dictionary<int, ViewTimeline> _sourceTimelineIdToTargetTimelineMap;
         public Dictionary<int, ViewTimeline> SourceTimelineIdToTargetTimelineMap => _sourceTimelineIdToTargetTimelineMap;
 
+        /// <summary>
+        /// Source timeline id → id of the timeline's change log, for the timelines whose change log
+        /// was written.
+        /// </summary>
+        public Dictionary<int, string> TimelineIdMap { get; } = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Source timeline id → the migrated timeline, for the same timelines as TimelineIdMap.
+        /// </summary>
+        public Dictionary<int, MigratedTimeline> Timelines { get; } = new Dictionary<int, MigratedTimeline>();
+
         public MigrationInfo()
         {
             _sourceTimelineIdToTargetTimelineMap = new Dictionary<int, ViewTimeline>();

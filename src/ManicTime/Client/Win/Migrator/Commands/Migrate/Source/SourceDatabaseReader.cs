@@ -303,6 +303,25 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 			}
 		}
 
+		/// <summary>
+		/// The groups and folders that the given statistics count, one row each.
+		/// </summary>
+		public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatisticsGroup(int[] groupStatisticsIds, CancellationToken cancellationToken)
+		{
+			using (var connection = OpenConnection(cancellationToken))
+			{
+				cancellationToken.ThrowIfCancellationRequested();
+
+				var sql = @"
+					SELECT GroupStatisticsGroupId, GroupStatisticsId, GroupId, FolderId
+					FROM GroupStatisticsGroup
+					WHERE GroupStatisticsId IN @GroupStatisticsIds";
+
+				foreach (var item in connection.Query<SourceDbGroupStatisticsGroup>(sql, new { GroupStatisticsIds = groupStatisticsIds }))
+					yield return item;
+			}
+		}
+
 		public IEnumerable<SourceDbStatistics> GetStatistics(CancellationToken cancellationToken)
 		{
 			using (var connection = OpenConnection(cancellationToken))
