@@ -5,12 +5,14 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage.QuickBooksSettings;
 
 internal partial class MigrationStartupService : IStartupService
@@ -26,12 +28,12 @@ internal partial class MigrationStartupService : IStartupService
       try
       {
         if (state != 0)
-          this.disposable = ConnectionOpener.duk(StringTable.dar(20958), null);
+          this.disposable = OperationScope.Begin(StringTable.Get(20958), null);
         try
         {
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20939)));
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20939)));
             RecentSearches recentSearches = RecentSearchProvider.eov(owner.sourceDatabaseReader, this.Info, this.CancelToken);
             // With no recent searches in the old database nothing is written and the step
             // completes.
@@ -103,12 +105,12 @@ internal partial class MigrationStartupService : IStartupService
       try
       {
         if (state != 0)
-          this.resource = ConnectionOpener.duk(StringTable.dar(20974), null);
+          this.resource = OperationScope.Begin(StringTable.Get(20974), null);
         try
         {
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20871)));
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20871)));
             QuickBooksSettings quickBooksSettings = QuickBooksSettingsProvider.eoz(owner.sourceDatabaseReader, this.CancelToken);
             // With no settings found in the old database nothing is written and the step
             // completes.
@@ -179,13 +181,13 @@ internal partial class MigrationStartupService : IStartupService
       try
       {
         if (state != 0)
-          this.resource = ConnectionOpener.duk(StringTable.dar(20902), null);
+          this.resource = OperationScope.Begin(StringTable.Get(20902), null);
         try
         {
           ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter currentAwaiter;
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20821)));
+            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20821)));
             // Settings start from defaults and are passed by reference through four steps, so each
             // sees the changes of those before it; changing the order can change what is saved.
             DynamicSettings dynamicSettings = DynamicSettingsDefaults.dig();
@@ -266,14 +268,14 @@ internal partial class MigrationStartupService : IStartupService
         // The resource is opened only on the first run; on resume from either await (state 0 or 1)
         // it is already held.
         if (state != 0 && state != 1)
-          this.resource = ConnectionOpener.duk(StringTable.dar(20803), null);
+          this.resource = OperationScope.Begin(StringTable.Get(20803), null);
         try
         {
           if (state != 1)
           {
             if (state != 0)
             {
-              ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.dar(20848)));
+              ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20848)));
               Tuple<int, TagSourceInstanceDocument>[] loadedDocuments = DocumentListLoader.eqd(owner.sourceDatabaseReader, this.Info, this.CancelToken);
               // The map starts empty and is filled one entry per saved tag source document.
               this.idMap = MigrationIdMapFactory.egq();
@@ -440,5 +442,99 @@ internal partial class MigrationStartupService : IStartupService
   {
     public Dictionary<int, SourceGroup> GroupsById;
     public Func<string, SourceGroup> GroupSelector;
+  }
+
+  private partial struct RecentSearchesStateMachine
+  {
+    public int State;
+    public AsyncTaskMethodBuilder Builder;
+    public MigrationStartupService Owner;
+    public MigrationInfo Info;
+    public CancellationToken CancelToken;
+    private IDisposable disposable;
+    private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiter;
+  }
+
+  /// <summary>
+  /// Writes the recent searches made on migrated timelines, under the timelines' new keys.
+  /// </summary>
+  private Task MigrateRecentSearchesAsync(MigrationInfo info, CancellationToken cancellationToken)
+  {
+    RecentSearchesStateMachine stateMachine = new RecentSearchesStateMachine();
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.Info = info;
+    stateMachine.CancelToken = cancellationToken;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start<RecentSearchesStateMachine>(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
+  /// <summary>
+  /// Writes the QuickBooks export settings, when the source has them.
+  /// </summary>
+  private Task MigrateQuickBooksSettingsAsync(CancellationToken cancellationToken)
+  {
+    QuickBooksSettingsStateMachine stateMachine = new QuickBooksSettingsStateMachine();
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.CancelToken = cancellationToken;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start<QuickBooksSettingsStateMachine>(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
+  /// <summary>
+  /// Writes the settings: the servers (which fills the server map), the users count, the tag
+  /// shortcuts and the pinned tags.
+  /// </summary>
+  private Task MigrateSettingsAsync(MigrationInfo info, CancellationToken cancellationToken)
+  {
+    CommitStateMachine stateMachine = new CommitStateMachine();
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.Info = info;
+    stateMachine.CancelToken = cancellationToken;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start<CommitStateMachine>(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
+  /// <summary>
+  /// Writes the tag source documents, then their tag combinations under the documents' new ids.
+  /// </summary>
+  private Task MigrateTagSourcesAsync(MigrationInfo info, CancellationToken cancellationToken)
+  {
+    TagSourceStateMachine stateMachine = new TagSourceStateMachine();
+    stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+    stateMachine.Owner = this;
+    stateMachine.Info = info;
+    stateMachine.CancelToken = cancellationToken;
+    stateMachine.State = -1;
+    stateMachine.Builder.Start<TagSourceStateMachine>(ref stateMachine);
+    return stateMachine.Builder.Task;
+  }
+
+  // Each helper below stands for the one call to a private member that the settings step makes
+  // through it.
+
+  private static class DynamicSettingsApplyWithBundle
+  {
+    public static void epl(MigrationStartupService owner, MigrationInfo info, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.MigrateServerSettings(info, ref settings, cancellationToken);
+  }
+
+  private static class DynamicSettingsApplyThird
+  {
+    public static void epn(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyVersionSetting(ref settings, cancellationToken);
+  }
+
+  private static class DynamicSettingsApplyFirst
+  {
+    public static void epp(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyTagShortcuts(ref settings, cancellationToken);
+  }
+
+  private static class DynamicSettingsApplySecond
+  {
+    public static void epr(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyPinnedTags(ref settings, cancellationToken);
   }
 }

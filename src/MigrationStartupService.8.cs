@@ -23,13 +23,14 @@ internal partial class MigrationStartupService : IStartupService
     private const int ChangesPerContentRow = 100;
 
     /// <summary>
-    /// Writes the environment document.
+    /// Writes the settings, the QuickBooks export settings and the environment document.
     /// </summary>
     private async Task InitializeAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        // NEXT ISSUE: the settings step (MigrateServerSettings, which fills the server map that the
-        // timelines read, ApplyVersionSetting, ApplyTagShortcuts, ApplyPinnedTags, then
-        // settingsDatabase) and the QuickBooks and last-active-tag steps start here.
+        // The settings step fills the server map that the timelines read.
+        await MigrateSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateQuickBooksSettingsAsync(cancellationToken).ConfigureAwait(false);
+        // NEXT ISSUE: the last-active-tag step starts here.
         using (var transaction = await sqlDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
         {
             await targetCoreDatabase.CreateEnvironmentDocumentAsync(transaction, deviceInfoReader.GetEnvironmentId(), cancellationToken).ConfigureAwait(false);
@@ -88,8 +89,10 @@ internal partial class MigrationStartupService : IStartupService
             }
         }
 
-        // NEXT ISSUE: the recent-search, tag-source and timesheet steps start here; they read the
-        // timeline maps.
+        // The steps below read the timeline maps.
+        await MigrateRecentSearchesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        // NEXT ISSUE: the timesheet step starts here.
     }
 
     private Task ReportStatisticsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Finkit.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.Helpers;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
@@ -23,9 +23,9 @@ internal class RecentSearchMigrator
 			{
 				// A search whose view timeline has no entry in ViewTimelines is dropped, so the
 				// result can be shorter than the source.
-				var viewTimeline = migrationInfo.ViewTimelines.GetValueOrDefault(x.ViewTimelineID);
+				var viewTimeline = migrationInfo.SourceTimelineIdToTargetTimelineMap.GetValueOrDefault(x.ViewTimelineID);
 				if (viewTimeline != null)
-					return new RecentSearch(x.Value, viewTimeline.GetKey());
+					return new RecentSearch(x.Value, viewTimeline.TimelineKey);
 				return null;
 			}))
 			.Where((x => x != null))

@@ -37,7 +37,7 @@ internal static partial class ServerSettingsMigration
 
 			// Only the first document of each server is passed on; any others are dropped.
 			var dto = ToTargetDto(server, docs.FirstOrDefault(), timelines, (server == main), migratorService);
-			migrationInfo.ServerIds[server.Id] = dto.Id;
+			migrationInfo.SourceServerIdToTargetServerIdMap[server.Id] = dto.Id;
 			return dto;
 		}));
 

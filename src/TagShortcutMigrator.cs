@@ -20,7 +20,7 @@ class TagShortcutMigrator
             .GetTagShortcuts(cancellationToken)
             .Select(shortcut => new TagShortcut
             {
-                Tags = shortcut.Tags,
+                Tags = shortcut.TagGroups,
                 Notes = shortcut.Notes,
                 Key = shortcut.Key
             })

@@ -186,6 +186,124 @@ namespace Migrator.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task The_settings_hold_the_tag_shortcuts_the_pinned_tags_and_the_users_count_and_empty_pinned_tags_but_no_empty_shortcuts(bool withShortcuts)
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                {
+                    source.Insert("INSERT INTO Setting (Name, Value) VALUES ('settings', @Value)", new { Value = withShortcuts ? "{\"PinnedTags\":[{\"Name\":\"p\"}]}" : "{\"PinnedTags\":[]}" });
+                    if (withShortcuts)
+                        source.Insert(@"INSERT INTO TagShortcut (Data) VALUES ('{""TagGroups"":[""a"",""b""],""Notes"":""n"",""Key"":""x""}'), ('{""TagGroups"":[""c""],""Key"":""y""}');
+                            INSERT INTO UserSequences (Name, Value) VALUES ('Restoring users', 3)");
+                }
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    var settings = Documents(target, "DynamicSettings").Single()["Values"];
+                    Assert.Equal(withShortcuts
+                        ? @"{""UsersCount"":3,""TagShortcuts"":[{""Tags"":[""a"",""b""],""Notes"":""n"",""Key"":""x""},{""Tags"":[""c""],""Notes"":null,""Key"":""y""}],""PinnedTags"":[{""Name"":""p""}]}"
+                        : @"{""PinnedTags"":[]}", settings.ToString(Formatting.None));
+                }
+            }
+        }
+
+        [Fact]
+        public async Task The_settings_name_the_computers_server_and_the_additional_one_with_protected_passwords_and_server_timelines_take_the_new_server_key()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert(@"INSERT INTO HttpAuthentication (ClientName, ClientSecret, Address) VALUES ('ann', 'secret', 'https://main'), ('bob', 'other', 'https://other')");
+
+                // The server map that the server timelines read, as the settings step fills it.
+                var info = new MigrationInfo();
+                var servers = ServerSettingsMigration.MigrateServers(new SourceDatabaseReader(Path.Combine(program.DataDir, "ManicTime.sdf"), null), new DpapiStringProtector(), info, CancellationToken.None);
+                Assert.True(ServerTimelineHelper.MigrateTargetValues(new SourceTimeline(5, "Tags", "Shared", 0, null, "plugin", "0:abc", 0, null), out _, out var address, info));
+                Assert.Contains(address, servers.Item2.Select(x => x.Id + ":abc"));
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    var settings = Documents(target, "DynamicSettings").Single()["Values"];
+                    var main = settings["UsedServerNames"];
+                    var additional = settings["AdditionalServerNames"].Single();
+                    Assert.Equal(new[] { "https://main ann None", "https://other bob None" }, new[] { main, additional }.Select(x => $"{x["Url"]} {x["Username"]} {x["ApproveTagsType"]}"));
+                    Assert.NotEqual("secret", (string)main["Password"]);
+                    Assert.Equal(new[] { "secret", "other" }, new[] { main, additional }.Select(x => new DpapiStringProtector().Unprotect((string)x["Password"])));
+                    Assert.NotEqual((string)main["Id"], (string)additional["Id"]);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task Recent_searches_on_migrated_timelines_keep_the_new_timeline_key_and_others_are_dropped()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert(@"INSERT INTO Timeline (Id, ObjectKey, Name) VALUES (1, 'Calendar', 'Work');
+                        INSERT INTO ClientOptionValue (Identifier, Cache) VALUES ('RecentSearches', '{""Searches"":[{""ViewTimelineID"":1,""Value"":""kept""},{""ViewTimelineID"":2,""Value"":""gone""}]}')");
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                    Assert.Equal(@"{""Searches"":[{""SearchText"":""kept"",""TimelineKey"":""Calendar""}]}", Documents(target, "RecentSearches").Single().ToString(Formatting.None));
+            }
+        }
+
+        [Theory]
+        [InlineData("{\"CompanyId\":\"c\",\"Rounding\":2}")]
+        [InlineData(null)]
+        public async Task QuickBooks_export_settings_reach_the_target_and_a_source_without_them_writes_none(string exportSettings)
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert("INSERT INTO ClientOptionValue (Identifier, Cache) VALUES ('PluginQuickbooksOnlineExportSettings', @Cache)", new { Cache = exportSettings });
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                    Assert.Equal(exportSettings == null ? new string[0] : new[] { exportSettings },
+                        Documents(target, "QuickBooksSettings").Select(x => x.ToString(Formatting.None)));
+            }
+        }
+
+        [Fact]
+        public async Task Tag_sources_and_their_tag_combinations_reach_the_target_under_the_new_ids_and_a_first_version_unassigned_source_takes_its_new_server()
+        {
+            using (var program = new TestProgram())
+            {
+                using (var source = Source(program, "ManicTime.sdf"))
+                    source.Insert(@"INSERT INTO HttpAuthentication (ClientName, Address) VALUES ('ann', 'https://main');
+                        INSERT INTO TagSourceInstanceDocument (Document, TagSource, Id) VALUES
+                          ('{""ServiceProviderId"":""Csv"",""Name"":""A"",""SerializedSettings"":""{\""File\"":\""a.csv\""}"",""Created"":""2020-01-01T00:00:00""}', 1, 10),
+                          ('{""ServiceProviderId"":""VirtualUnassigned-v1"",""Name"":""B"",""SerializedSettings"":""{\""ServerId\"":0}""}', 1, 20),
+                          ('{""ServiceProviderId"":""VirtualUnassigned-v1"",""Name"":""C"",""SerializedSettings"":""{\""ServerId\"":5}""}', 1, 30);
+                        INSERT INTO TagSourceInstanceCacheDocument (Document, TagSource, Id) VALUES
+                          ('{""TagSourceInstanceId"":20,""Timestamp"":""2020-01-04T00:00:00"",""CachedData"":""[{\""TagId\"":\""2\"",\""TagValue\"":\""z\""}]""}', 1, 1),
+                          ('{""TagSourceInstanceId"":10,""Timestamp"":""2020-01-03T00:00:00"",""CachedData"":""[{\""TagId\"":\""1\"",\""TagValue\"":\""x, y\""}]""}', 1, 2)");
+
+                Assert.Equal(0, await program.MigrateAsync());
+
+                using (var target = Open(Path.Combine(program.DataDir, "ManicTimeCore.db")))
+                {
+                    var server = (string)Documents(target, "DynamicSettings").Single()["Values"]["UsedServerNames"]["Id"];
+                    Assert.Equal(new[] { "1 Csv A 2020-01-01T00:00:00 {\"File\":\"a.csv\"}", "2 VirtualUnassigned-v1 B 0001-01-01T00:00:00 {\"ServerId\":\"" + server + "\"}" },
+                        Documents(target, "TagSourceInstanceDocument").Select(x => $"{x["Id"]} {x["Type"]} {x["Name"]} {x["Created"]:s} {x["Settings"].ToString(Formatting.None)}"));
+                    Assert.Equal(new[] { "1 [{\"TagId\":\"1\",\"TagValue\":\"x, y\"}] 2020-01-03T00:00:00", "2 [{\"TagId\":\"2\",\"TagValue\":\"z\"}] 2020-01-04T00:00:00" },
+                        Documents(target, "TagCombinationListDto").Select(x => $"{x["Id"]} {x["TagCombinations"].ToString(Formatting.None)} {x["Modified"]:s}"));
+                }
+            }
+        }
+
         private static SourceDatabase Source(TestProgram program, string name)
         {
             return new SourceDatabase(Path.Combine(program.DataDir, name));

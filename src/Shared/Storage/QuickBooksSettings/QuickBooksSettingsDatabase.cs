@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Shared.Storage.DocumentDb;
 
 namespace Shared.Storage.QuickBooksSettings
@@ -24,10 +27,11 @@ namespace Shared.Storage.QuickBooksSettings
     }
 
     /// <summary>
-    /// The QuickBooks export settings; the conversion from the source settings gives it its
-    /// members.
+    /// The QuickBooks export settings, with the values of the source's export settings.
     /// </summary>
     public class QuickBooksSettings
     {
+        [JsonExtensionData]
+        public IDictionary<string, JToken> Values { get; set; }
     }
 }

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport
 {
     /// <summary>
@@ -5,5 +9,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport
     /// </summary>
     public class SourceQuickBooksExportSettings
     {
+        [JsonExtensionData]
+        public IDictionary<string, JToken> Values { get; set; }
     }
 }

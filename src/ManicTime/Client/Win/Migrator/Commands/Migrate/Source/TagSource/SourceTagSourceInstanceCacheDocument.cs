@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using Newtonsoft.Json;
 using Oblatix.ManicTime.Shared.Database;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
@@ -30,5 +33,22 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public int TimelineId { get; set; }
         public TagSourceType TagSource { get; set; }
         public string CachedData { get; set; }
+
+        /// <summary>
+        /// The tag combinations that CachedData holds as JSON; none when it is empty.
+        /// </summary>
+        public SourceTagCombination[] ParsedData => JsonConvert.DeserializeObject<SourceTagCombination[]>(CachedData ?? "[]", JsonSettingsProvider.GetSettings());
+
+        public DateTime ParsedLastModified => DateTime.Parse(Timestamp, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+    }
+
+    /// <summary>
+    /// One cached tag combination: the tag's id and its value.
+    /// </summary>
+    public class SourceTagCombination
+    {
+        public string TagId { get; set; }
+
+        public string TagValue { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using Newtonsoft.Json;
 using Oblatix.ManicTime.Shared.Database;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
@@ -45,6 +48,32 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public void SetLevelString(string level)
         {
             Level = level;
+        }
+
+        public DateTime Created { get; set; }
+        public DateTime Modified { get; set; }
+
+        /// <summary>
+        /// Points the settings of the first version at the new id of their server; an instance
+        /// whose server was not migrated is left out (null).
+        /// </summary>
+        public SourceTagSourceInstanceDocument VirtualUnassignedV1_UpdateSettings(MigrationInfo migrationInfo)
+        {
+            var settings = JsonConvert.DeserializeObject<SourceServerTagSourceSettings>(SerializedSettings ?? string.Empty, JsonSettingsProvider.GetSettings());
+            if (settings == null || !migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(settings.ServerId, out var serverId))
+                return null;
+
+            SerializedSettings = JsonConvert.SerializeObject(new { ServerId = serverId });
+            return this;
+        }
+
+        /// <summary>
+        /// Nothing read from the source tells what the settings of the second version would take
+        /// from it, so the instance is kept as it is.
+        /// </summary>
+        public SourceTagSourceInstanceDocument VirtualUnassignedV2_UpdateSettings(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
+        {
+            return this;
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.Helpers;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Server
@@ -37,6 +37,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Server
 		public string ApproveTagsType { get; set; }
 		public KeyValuePair<string, string>[] DefaultRequestHeaders { get; set; }
 		public SettingsServerTimelineDto[] Timelines { get; set; }
+		/// <summary>
+		/// Whether this is the server of this computer; the others are additional servers.
+		/// </summary>
+		public bool IsComputerServer { get; set; }
 	}
 
 	public class SettingsServerTimelineDto

@@ -20,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             return sourceDatabaseReader
                 .ReadAllTagSourceInstanceDocuments(cancellationToken)
                 .HandleVirtualUnassigned(sourceDatabaseReader, migrationInfo, cancellationToken)
-                .Select(x => new Tuple<int, TagSourceInstanceDocument>(x.Id, CreateTagSourceInstanceDocument(x)))
+                .Select(x => new Tuple<int, TagSourceInstanceDocument>(x.DocumentId, CreateTagSourceInstanceDocument(x)))
                 .ToArray();
         }
         
@@ -51,7 +51,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         {
             foreach (var item in collection)
             {
-                var type = item.Type;
+                var type = item.ServiceProviderId;
                 SourceTagSourceInstanceDocument result;
                 if (type == "VirtualUnassigned-v1")
                 {
@@ -77,13 +77,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         {
             var result = new TagSourceInstanceDocument
             {
-                Type = source.Type,
+                Type = source.ServiceProviderId,
                 Name = source.Name,
                 Created = source.Created,
                 Modified = source.Modified
             };
             // Null settings become an empty string before deserialization.
-            result.Settings = JsonConvert.DeserializeObject<ExpandoObject>(source.Settings ?? string.Empty, JsonSettingsProvider.GetSettings());
+            result.Settings = JsonConvert.DeserializeObject<ExpandoObject>(source.SerializedSettings ?? string.Empty, JsonSettingsProvider.GetSettings());
             return result;
         }
 
