@@ -23,13 +23,13 @@ internal partial class MigrationStartupService : IStartupService
     private const int ChangesPerContentRow = 100;
 
     /// <summary>
-    /// Writes the environment document.
+    /// Writes the settings, the QuickBooks export settings and the environment document.
     /// </summary>
     private async Task InitializeAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        // NEXT ISSUE: the settings step (MigrateServerSettings, which fills the server map that the
-        // timelines read, ApplyVersionSetting, ApplyTagShortcuts, ApplyPinnedTags, then
-        // settingsDatabase) and the QuickBooks step start here.
+        // The settings step fills the server map that the timelines read.
+        await MigrateSettingsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateQuickBooksSettingsAsync(cancellationToken).ConfigureAwait(false);
         await MigrateLastActiveTagAsync(cancellationToken).ConfigureAwait(false);
         using (var transaction = await sqlDatabase.BeginTransaction(cancellationToken).ConfigureAwait(false))
         {
@@ -92,8 +92,9 @@ internal partial class MigrationStartupService : IStartupService
             }
         }
 
-        // NEXT ISSUE: the recent-search and tag-source steps start here; they read the timeline
-        // maps.
+        // The steps below read the timeline maps.
+        await MigrateRecentSearchesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateTagSourcesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
     }
 
