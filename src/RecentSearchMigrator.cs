@@ -21,7 +21,7 @@ internal class RecentSearchMigrator
 
 		var searches = sourceRecentSearches.Searches.Select((x =>
 			{
-				// A search whose view timeline has no entry in ViewTimelines is dropped, so the
+				// A search whose view timeline has no entry in SourceTimelineIdToTargetTimelineMap is dropped, so the
 				// result can be shorter than the source.
 				var viewTimeline = migrationInfo.SourceTimelineIdToTargetTimelineMap.GetValueOrDefault(x.ViewTimelineID);
 				if (viewTimeline != null)

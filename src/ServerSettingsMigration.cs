@@ -26,7 +26,7 @@ internal static partial class ServerSettingsMigration
 		if (main == null)
 			main = servers.First();
 
-		// The select is lazy; ServerIds is filled only when ToArray runs on return, and only if no
+		// The select is lazy; SourceServerIdToTargetServerIdMap is filled only when ToArray runs on return, and only if no
 		// server throws.
 		var dtos = servers.Select((server =>
 		{
