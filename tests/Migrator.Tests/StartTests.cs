@@ -48,8 +48,8 @@ namespace Migrator.Tests
                         WITH RECURSIVE n(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM n WHERE x < 300000)
                         SELECT x, '2020-01-01 10:00:00', '2020-01-01 11:00:00', 1 FROM n");
 
-                // Mono turns Ctrl+C into Console.CancelKeyPress only on a terminal, so the program
-                // runs on one made by script, and Ctrl+C is typed into it.
+                // Mono turns Ctrl+C into Console.CancelKeyPress only on a terminal that is not "dumb",
+                // so the program runs on one made by script, and Ctrl+C is typed into it.
                 var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ManicTime.Client.Win.Migrator.exe");
                 var start = new ProcessStartInfo("script", $"-qec \"mono '{exe}' migrate -dataDir '{program.DataDir}' -tempDir '{program.TempDir}'\" /dev/null")
                 {
@@ -57,6 +57,7 @@ namespace Migrator.Tests
                     RedirectStandardInput = true,
                     RedirectStandardOutput = true,
                 };
+                start.EnvironmentVariables["TERM"] = "xterm";
                 var output = new StringBuilder();
                 using (var process = Process.Start(start))
                 {
