@@ -49,9 +49,10 @@ namespace Migrator.Tests
                         SELECT x, '2020-01-01 10:00:00', '2020-01-01 11:00:00', 1 FROM n");
 
                 // Mono turns Ctrl+C into Console.CancelKeyPress only on a terminal that is not "dumb",
-                // so the program runs on one made by script, and Ctrl+C is typed into it.
+                // so the program runs on one made by script, and Ctrl+C is typed into it. The shell that script
+                // starts execs mono: a shell left waiting (dash) would itself die of the SIGINT.
                 var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ManicTime.Client.Win.Migrator.exe");
-                var start = new ProcessStartInfo("script", $"-qec \"mono '{exe}' migrate -dataDir '{program.DataDir}' -tempDir '{program.TempDir}'\" /dev/null")
+                var start = new ProcessStartInfo("script", $"-qec \"exec mono '{exe}' migrate -dataDir '{program.DataDir}' -tempDir '{program.TempDir}'\" /dev/null")
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,
