@@ -1,6 +1,7 @@
 // Stand-in for SQL Server Compact's connection. Its engine is Windows-native and cannot run under
 // Mono, so this hands the work on to SQLite through Mono.Data.Sqlite: a source .sdf is here a
-// SQLite file. The connection string's Password is handed on as the SQLCipher key (see
+// SQLite file. The connection string's Password is read as SQL Server Compact reads it (a doubled
+// quote inside a quoted value is one quote) and handed on by itself as the SQLCipher key (see
 // Mono.Data.Sqlite.dll.config), so a database made with a password opens only with that password,
 // and Open throws the engine's error otherwise. Values come back typed by the declared column type
 // (INT int, BIGINT long, SMALLINT short, BIT bool, DATETIME DateTime).
@@ -15,7 +16,12 @@ namespace System.Data.SqlServerCe
 
         public SqlCeConnection(string connectionString)
         {
-            connection = new SqliteConnection(connectionString);
+            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+            var password = builder.TryGetValue("Password", out var value) ? (string)value : null;
+            builder.Remove("Password");
+            connection = new SqliteConnection(builder.ConnectionString);
+            if (password != null)
+                connection.SetPassword(password);
         }
 
         public override string ConnectionString

@@ -12,10 +12,10 @@ namespace Migrator.Tests
             using (var program = new TestProgram())
             {
                 var source = Path.Combine(program.DataDir, "ManicTime.sdf");
-                new SourceDatabase(source, "pass;word").Dispose();
+                new SourceDatabase(source, "qu\"ote; d").Dispose();
                 var bytes = File.ReadAllBytes(source);
 
-                await program.MigrateAsync("-pass", "pass;word");
+                await program.MigrateAsync("-pass", "qu\"ote; d");
 
                 Assert.Contains("Starting migration", program.Output);
                 Assert.DoesNotContain("not a database", program.Output);
@@ -25,14 +25,14 @@ namespace Migrator.Tests
         }
 
         [Theory]
-        [InlineData("-pass", "wrong")]
+        [InlineData("-pass", "qu\"\"ote; d")]
         [InlineData]
         public async Task Migrate_with_a_wrong_or_no_password_stops_before_anything_is_copied(params string[] args)
         {
             using (var program = new TestProgram())
             {
                 var source = Path.Combine(program.DataDir, "ManicTime.sdf");
-                new SourceDatabase(source, "password").Dispose();
+                new SourceDatabase(source, "qu\"ote; d").Dispose();
 
                 Assert.NotEqual(0, await program.MigrateAsync(args));
 

@@ -37,8 +37,11 @@ CREATE TABLE HttpAuthentication (ClientKey NVARCHAR(100), ClientName NVARCHAR(10
         public SourceDatabase(string path, string password = null)
         {
             Path = path;
-            connection = new SqliteConnection("Data Source=" + path + (password == null ? "" : ";Password=\"" + password.Replace("\"", "\"\"") + "\""));
+            connection = new SqliteConnection("Data Source=" + path);
             connection.Open();
+            // Keyed on the open connection, not through a connection string the program also parses.
+            if (password != null)
+                Insert("PRAGMA key = '" + password.Replace("'", "''") + "'");
             Insert(Schema);
         }
 
