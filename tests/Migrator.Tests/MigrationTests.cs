@@ -214,12 +214,14 @@ namespace Migrator.Tests
         }
 
         [Fact]
-        public async Task The_settings_name_the_computers_server_and_the_additional_one_with_protected_passwords_and_server_timelines_take_the_new_server_key()
+        public async Task The_settings_name_the_computers_server_with_its_shared_timeline_and_the_additional_one_with_protected_passwords_and_server_timelines_take_the_new_server_key()
         {
             using (var program = new TestProgram())
             {
                 using (var source = Source(program, "ManicTime.sdf"))
-                    source.Insert(@"INSERT INTO HttpAuthentication (ClientName, ClientSecret, Address) VALUES ('ann', 'secret', 'https://main'), ('bob', 'other', 'https://other')");
+                    source.Insert(@"INSERT INTO HttpAuthentication (ClientName, ClientSecret, Address) VALUES ('ann', 'secret', 'https://main'), ('bob', 'other', 'https://other');
+                        INSERT INTO Timeline (Id, TimelineId, SequenceId, ObjectKey, Name) VALUES (1, 1, 1, 'Tags', 'Team tags'), (2, 2, 0, 'Calendar', NULL);
+                        INSERT INTO TagSourceInstance VALUES (1, 2, '{""ServerId"":0}')");
 
                 // The server map that the server timelines read, as the settings step fills it.
                 var info = new MigrationInfo();
@@ -238,6 +240,7 @@ namespace Migrator.Tests
                     Assert.NotEqual("secret", (string)main["Password"]);
                     Assert.Equal(new[] { "secret", "other" }, new[] { main, additional }.Select(x => new DpapiStringProtector().Unprotect((string)x["Password"])));
                     Assert.NotEqual((string)main["Id"], (string)additional["Id"]);
+                    Assert.Equal(@"[{""SchemaName"":""Tags"",""Home"":""Tags""}]", main["Timelines"].ToString(Formatting.None));
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.SqlServerCe;
 using System.Threading;
 using Oblatix.ManicTime.Shared.Database;
@@ -236,15 +237,21 @@ FROM
 WHERE
   t.SequenceId = 1
 ";
+            var timelines = GetTimelines(cancellationToken).ToArray();
+
             using var connection = OpenConnection(cancellationToken);
 
             using var reader = connection.ExecuteReader(SQL);
 
             while (reader.Read())
             {
-                yield return new SourceTimelineShare(
+                var share = new SourceTimelineShare(
                     timelineId: reader[0],
                     data: reader[1]);
+                // The data are the server tag source's settings; the timeline is the one of the share's id.
+                share.ServerId = JsonConvert.DeserializeObject<SourceServerTagSourceSettings>(share.Data ?? string.Empty, JsonSettingsProvider.GetSettings())?.ServerId ?? 0;
+                share.TimelineKey = timelines.FirstOrDefault(x => x.Id == share.TimelineId)?.Key;
+                yield return share;
 
                 cancellationToken.ThrowIfCancellationRequested();
             }
