@@ -179,7 +179,7 @@ namespace Migrator.Tests
 
             Assert.Equal(new[] { "k", "c", "s", "i", "https://server" }, new[] { server.ClientKey, server.ClientName, server.ClientSecret, server.StatusTrackerInfo, server.Address });
             Assert.Equal(new object[] { 4, "f", new DateTime(2021, 5, 6, 7, 8, 9) }, new object[] { document.ServerId, document.FileName, document.LastWriteTime });
-            Assert.Equal(new object[] { 3, @"{""ServerId"":4}" }, new object[] { share.TimelineId, share.Data });
+            Assert.Equal(new object[] { 3, @"{""ServerId"":4}", 4 }, new object[] { share.TimelineId, share.Data, share.ServerId });
         }
     }
 }
