@@ -15,7 +15,9 @@ namespace Migrator.Tests
                 new SourceDatabase(source, "qu\"ote; d").Dispose();
                 var bytes = File.ReadAllBytes(source);
 
-                await program.MigrateAsync("-pass", "qu\"ote; d");
+                // A source that another reader holds open is copied all the same.
+                using (File.OpenRead(source))
+                    await program.MigrateAsync("-pass", "qu\"ote; d");
 
                 Assert.Contains("Starting migration", program.Output);
                 Assert.DoesNotContain("not a database", program.Output);

@@ -14,7 +14,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         public static async Task CopyAsync(string sourceFileName, string destinationFileName, bool overwrite, Action<long> progress, CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            using (var sourceStream = File.Open(sourceFileName, FileMode.Open))
+            using (var sourceStream = File.Open(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var destinationStream = File.Open(destinationFileName, (overwrite ? FileMode.Create : FileMode.CreateNew)))
