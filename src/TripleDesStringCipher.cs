@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 
 /// <summary>
 /// Both methods build the same key and IV, so values only round-trip while the two stay identical.
@@ -10,33 +9,33 @@ internal static class TripleDesStringCipher
 {
     internal static string EncryptTripleDes(string plain)
     {
-        var tripleDesCryptoServiceProvider = new TripleDESCryptoServiceProvider();
+        using var tripleDesCryptoServiceProvider = new TripleDESCryptoServiceProvider();
 
-        var key = "sWCzhBSia5gxyx0qN6HFkT5xfaWn7nzY".Select(x => (byte)x).ToArray();
+        var key = "sWCzhBSia5gxyx0qN6HFkT5xfaWn7nzY".Select(x => (byte)x).Take(24).ToArray();
         var IV = "dPwY6Hv9".Select(x => (byte)x).ToArray();
 
-        var cryptoTransform = tripleDesCryptoServiceProvider.CreateEncryptor(key, IV);
+        using var cryptoTransform = tripleDesCryptoServiceProvider.CreateEncryptor(key, IV);
 
-        // The input must be Base64; the result is raw cipher bytes read back as UTF-8 text.
+        // The input must be Base64; the result is the cipher bytes as Base64.
         var plainBytes = Convert.FromBase64String(plain);
 
         var transformedBytes = cryptoTransform.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
 
-        return Encoding.UTF8.GetString(transformedBytes);
+        return Convert.ToBase64String(transformedBytes);
     }
 
     internal static string DecryptTripleDes(string coded)
     {
-        var tripleDesCryptoServiceProvider = new TripleDESCryptoServiceProvider();
+        using var tripleDesCryptoServiceProvider = new TripleDESCryptoServiceProvider();
 
-        var key = "sWCzhBSia5gxyx0qN6HFkT5xfaWn7nzY".Select(x => (byte)x).ToArray();
+        var key = "sWCzhBSia5gxyx0qN6HFkT5xfaWn7nzY".Select(x => (byte)x).Take(24).ToArray();
         var IV = "dPwY6Hv9".Select(x => (byte)x).ToArray();
 
-        var cryptoTransform = tripleDesCryptoServiceProvider.CreateDecryptor(key, IV);
+        using var cryptoTransform = tripleDesCryptoServiceProvider.CreateDecryptor(key, IV);
 
-        // Decryption reverses that step by taking the UTF-8 bytes of the coded text, then returns
+        // Decryption reverses that step: it reads the cipher bytes from the Base64 text and returns
         // the plain bytes as Base64.
-        var codedBytes = Encoding.UTF8.GetBytes(coded);
+        var codedBytes = Convert.FromBase64String(coded);
 
         var decodedBytes = cryptoTransform.TransformFinalBlock(codedBytes, 0, codedBytes.Length);
 
