@@ -53,8 +53,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     cancellationToken.ThrowIfCancellationRequested();
                     yield return new SourceDbGroupStatistics
                     {
-                        TimelineName = row[0].As<string>(),
-                        EventCount = Convert.ToInt32(row[1], null)
+                        TimelineName = row[1].As<string>(),
+                        EventCount = Convert.ToInt32(row[2], null)
                     };
                 }
             }
@@ -71,8 +71,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                // A group key comes from a LEFT JOIN, so events without a matching timeline are
-                // grouped under a null name rather than dropped.
+                // Each group is a timeline and is named after it. The key comes from a LEFT JOIN, so
+                // events without a matching timeline are grouped under a null name rather than dropped.
                 var query =
                     @"SELECT TimelineText, COUNT(1) AS EventsCount,	MIN(StartTime) AS EarliestEvent, MAX(EndTime) AS LatestEvent,
 	                SUM(EndTime - StartTime) AS TotalTime
@@ -89,7 +89,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     yield return new SourceDbGroupStatisticsGroup
                     {
                         TimelineName = row[0].As<string>(),
-                        GroupName = row[1].As<string>(),
+                        GroupName = row[0].As<string>(),
                         EarliestEventStart = row[2].As<DateTime>(),
                         LatestEventEnd = row[3].As<DateTime>()
                     };
