@@ -177,6 +177,14 @@ internal partial class MigrationStartupService : IStartupService
                     }
                 }
             }
+            catch
+            {
+                // A failed read or build first waits for the write in flight, so it never runs on
+                // after its transaction is given up; its own error is observed and this one thrown.
+                if (writeTask != null)
+                    await writeTask.ContinueWith(x => x.Exception).ConfigureAwait(false);
+                throw;
+            }
             finally
             {
                 // The scope may still be open when the loop ends or an exception leaves it; it is

@@ -144,7 +144,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
                 }, cancellationToken).ConfigureAwait(false);
 
             if (count == 0)
-                await transaction.ExecuteAsync(@"update StreamChangeLog set Sequence = @Sequence where Name = @Name)",
+                await transaction.ExecuteAsync(@"update StreamChangeLog set Sequence = @Value where Name = @Name",
                     new DbQueryParameter[]
                     {
                         DbQueryParameter.Create("Name", name),
