@@ -19,7 +19,7 @@ using Oblatix.ManicTime.Shared.StartupServices;
 /// </summary>
 internal static class ArgumentParser
 {
-    public static async Task<int> dfo(string[] args, CancellationToken cancellationToken)
+    public static async Task<int> RunAsync(string[] args, CancellationToken cancellationToken)
     {
         try
         {

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Threading;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 
 internal class Program
 {
-    static readonly System.Diagnostics.Stopwatch s_stopwatch = StopwatchFactory.dhi();
+    static readonly System.Diagnostics.Stopwatch s_stopwatch = System.Diagnostics.Stopwatch.StartNew();
     static bool cancelKeyPressed;
 
     /// <summary>
@@ -16,7 +18,7 @@ internal class Program
 
         // The resolve handler is hooked before anything else runs, so a failed Autofac load can
         // still be redirected.
-        AssemblyResolveRegistrar.dfg(AppDomainProvider.dfe(), CurrentDomain_AssemblyResolve);
+        AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 
         var cancellationTokenSource = new CancellationTokenSource();
 
@@ -29,14 +31,14 @@ internal class Program
             cancellationTokenSource.Cancel();
         };
 
-        returnCode = ExitCodeRunner.dfq(ArgumentParser.dfo(args, MigrationSourceFactory.dfm(cancellationTokenSource)));
+        returnCode = ArgumentParser.RunAsync(args, cancellationTokenSource.Token).GetAwaiter().GetResult();
 
         // Elapsed time and the exit code are printed only when this flag is set.
         if (cancelKeyPressed)
         {
-            ElapsedTimeRegistrar.dfs(() => ElapsedTimeReader.dhq(s_stopwatch));
-            ConsoleLogger.dfw(ConsoleWriter.dfu("Exit code: {0}", returnCode), Array.Empty<object>());
-            ShutdownHelper.dfy();
+            Console.WriteLine("Elapsed time: {0}", s_stopwatch.Elapsed);
+            Console.WriteLine("Exit code: {0}", returnCode);
+            Console.Out.Flush();
         }
 
         return returnCode;
@@ -49,38 +51,38 @@ internal class Program
         {
             // Only requests for Autofac are redirected. Returning null for other names lets the
             // default failure proceed.
-            if (AssemblyNameMatcher.dgc(AssemblyNameReader.dga(args), "Autofac"))
-                return AssemblyLoader.dge();
+            if (new AssemblyName(args.Name).Name == "Autofac")
+                return ResolveCurrentDomainAssemblyResolve();
 
             return null;
         }
         catch (Exception ex)
         {
-            var requestingAssembly = AssemblyResolver.dgg(args);
-            ErrorReporter.dgo(ErrorReportFactory.dgm(ResolveErrorFactory.dgk(
+            var requestingAssembly = args.RequestingAssembly;
+            MigratorConsoleWriter.Write(new ConsoleEntry.Error(string.Format(
                 "Cannot assemblies in app domain (Probable cause: system is imcompatible)\n\t. Assembly name: {0}.\nRequesting assembly: {1}.",
-                AssemblyNameReader.dga(args),
-                requestingAssembly == null ? null : AssemblyPathReader.dgi(requestingAssembly),
+                args.Name,
+                requestingAssembly == null ? null : requestingAssembly.Location,
                 ex)));
             return null;
         }
     }
 
-    internal static Assembly ResolveCurrentDomainAssemblyResolve()
+    static Assembly ResolveCurrentDomainAssemblyResolve()
     {
         // The plug-in folder lies under the application's base directory.
         const string folder = @"Plugins\Database";
         const string targetFramework = @"net6.0";
 
-        var path1 = PathCombiner.dgq(PathCombiner.dgq(AppDomainProvider.dfe().BaseDirectory, folder), targetFramework);
+        var path1 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder, targetFramework);
         var name = "Autofac";
 
-        var file = FileInfoFactory.dgu(PathCombiner.dgq(path1, Formatter.dgs("{0}.dll", name)));
+        var file = new FileInfo(Path.Combine(path1, string.Format("{0}.dll", name)));
 
         // A missing DLL throws and is reported by the resolve handler's catch block.
-        if (!FileExistenceChecker.dgw(file))
-            throw FileNotFoundExceptionFactory.dha(FileInfoPathReader.dgy(file));
+        if (!file.Exists)
+            throw new FileNotFoundException(file.FullName, file.FullName);
 
-        return AssemblyFileLoader.dhg(FileInfoPathReader.dgy(file));
+        return Assembly.LoadFrom(file.FullName);
     }
 }

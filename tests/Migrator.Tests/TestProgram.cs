@@ -40,7 +40,7 @@ namespace Migrator.Tests
             MigrationResult.Completed = false;
             try
             {
-                return await ArgumentParser.dfo(args, CancellationToken.None);
+                return await ArgumentParser.RunAsync(args, CancellationToken.None);
             }
             finally
             {
