@@ -47,7 +47,7 @@ internal static class ArgumentParser
 
             var serviceLocator = new ApplicationConfigurator()
                 .WithInstance(parserResult)
-                .WithInstance(new MigratorSettingsSourceSource(settings), typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
+                .WithInstance(new MigratorSettingsSource(settings), typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
                 .WithInstance(registry, typeof(IStartupServiceRegistry))
                 .Configure();
 

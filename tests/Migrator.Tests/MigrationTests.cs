@@ -131,7 +131,7 @@ namespace Migrator.Tests
 
                 // The program's services with their own settings source, to read the settings after
                 // the run.
-                var settings = new MigratorSettingsSourceSource(new DynamicSettings()
+                var settings = new MigratorSettingsSource(new DynamicSettings()
                     .Set(AppSettingKey.DataDirectory, program.DataDir)
                     .Set(AppSettingKey.DatabaseDirectory, program.TempDir));
                 var services = new ApplicationConfigurator()

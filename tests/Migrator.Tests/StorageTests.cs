@@ -191,7 +191,7 @@ namespace Migrator.Tests
                 .Set("DatabaseInitializationDatabaseCreationDirectory", "");
             var registry = new StartupServiceRegistry().Add<StorageConfigurationService>().Add<DatabaseInitializationService>();
             var storage = new ApplicationConfigurator()
-                .WithInstance(new MigratorSettingsSourceSource(settings), typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
+                .WithInstance(new MigratorSettingsSource(settings), typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
                 .WithInstance(registry, typeof(IStartupServiceRegistry))
                 .Configure();
             Assert.Equal(StartupServiceStartResult.Continue, await storage.Resolve<StartupServiceController>().Start(None));

@@ -1,3 +1,22 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Shared.Storage.AppSettings;
+using Shared.Storage.DocumentDb;
+using Shared.Storage.QuickBooksSettings;
+using Shared.Storage.Sqlite.DocumentDb;
+using Shared.Storage.Sqlite.Sequences;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timesheets;
+
 /// <summary>
 /// Immutable pair with value equality, so two instances holding equal components compare equal and
 /// hash alike, which makes it usable as a dictionary or set key.
@@ -159,58 +178,58 @@ namespace ManicTime.Client.Win.Migrator
     /// </summary>
     public class MigratorModule : Autofac.Module
     {
-        protected override void Load(Autofac.ContainerBuilder builder)
+        protected override void Load(ContainerBuilder builder)
         {
-            RegistrationHelper.ddw(Autofac.RegistrationExtensions.RegisterType<ApplicationController>(builder));
+            builder.RegisterType<ApplicationController>().SingleInstance();
 
             // The snapshot is built from GlobalAppSettings whenever it is resolved, so it reflects
             // the settings at resolution time.
-            Autofac.RegistrationExtensions.Register<Oblatix.ManicTime.Shared.AppSettings.IGlobalAppSettingsSnapshot>(builder, _ => SettingsSnapshotFactory.dew(Autofac.ResolutionExtensions.Resolve<Oblatix.ManicTime.Shared.AppSettings.GlobalAppSettings>(_)));
+            builder.Register<IGlobalAppSettingsSnapshot>(c => c.Resolve<GlobalAppSettings>().CreateSnapshot());
 
             // The document database is built from the SQLite provider and the SQLite sequence, so
             // both must be registered elsewhere in the container.
-            DatabaseRegistrar.ddy(Autofac.RegistrationExtensions.Register<Shared.Storage.DocumentDb.SqlDocumentDatabase>(builder, _ => DocumentDbFactory.dey(
-                    Autofac.ResolutionExtensions.Resolve<Shared.Storage.Sqlite.DocumentDb.SqliteDocumentDatabaseProvider>(_),
-                    Autofac.ResolutionExtensions.Resolve<Shared.Storage.Sqlite.Sequences.SqliteSequence>(_))));
+            builder.Register(c => new SqlDocumentDatabase(
+                    c.Resolve<SqliteDocumentDatabaseProvider>(),
+                    c.Resolve<SqliteSequence>())).As<SqlDocumentDatabase>().As<DocumentDatabase>().SingleInstance();
 
-            TargetCoreRegistrar.dea(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core.TargetCoreDatabase>(builder));
+            builder.RegisterType<TargetCoreDatabase>().SingleInstance();
             // The target core database also creates the timelines' change logs.
-            Autofac.RegistrationExtensions.Register<Shared.Storage.Timelines.ITimelineService>(builder, _ => Autofac.ResolutionExtensions.Resolve<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core.TargetCoreDatabase>(_));
-            StatisticsRegistrar.dec(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics.StatisticsDatabase>(builder));
+            builder.Register<ITimelineService>(c => c.Resolve<TargetCoreDatabase>());
+            builder.RegisterType<StatisticsDatabase>().SingleInstance();
 
-            TimesheetRegistrar.dee(Autofac.RegistrationExtensions.RegisterType<Shared.Storage.Timesheets.TimesheetDatabase>(builder));
-            SettingsRegistrar.deg(Autofac.RegistrationExtensions.RegisterType<Shared.Storage.AppSettings.SettingsDatabase>(builder));
-            LastActiveTagRegistrar.dei(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag.LastActiveTagDatabase>(builder));
+            builder.RegisterType<TimesheetDatabase>().SingleInstance();
+            builder.RegisterType<SettingsDatabase>().SingleInstance();
+            builder.RegisterType<LastActiveTagDatabase>().SingleInstance();
 
-            RecentSearchesRegistrar.dek(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch.RecentSearchesDatabase>(builder));
-            QuickBooksRegistrar.dem(Autofac.RegistrationExtensions.RegisterType<Shared.Storage.QuickBooksSettings.QuickBooksSettingsDatabase>(builder));
-            TagSourceRegistrar.deo(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.TagSourceInstanceDatabase>(builder));
-            TagCombinationRegistrar.deq(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.TagCombinationListDatabase>(builder));
+            builder.RegisterType<RecentSearchesDatabase>().SingleInstance();
+            builder.RegisterType<QuickBooksSettingsDatabase>().SingleInstance();
+            builder.RegisterType<TagSourceInstanceDatabase>().SingleInstance();
+            builder.RegisterType<TagCombinationListDatabase>().SingleInstance();
 
             // DpapiStringProtector is exposed only as IMigratorService, so it can't be resolved by
             // its concrete type.
-            Autofac.RegistrationExtensions.RegisterType<DpapiStringProtector>(builder).As<IMigratorService>();
+            builder.RegisterType<DpapiStringProtector>().As<IMigratorService>();
 
-            ProgressReportRegistrar.des(Autofac.RegistrationExtensions.RegisterType<ManicTime.Client.Win.Migrator.Commands.Migrate.ProgressReport>(builder));
+            builder.RegisterType<ProgressReport>().SingleInstance();
         }
     }
 
     /// <summary>
     /// In-memory settings source that also accepts dynamic setting updates.
     /// </summary>
-    public class MigratorSettingsSourceSource : Oblatix.ManicTime.Shared.AppSettings.MemorySettingsSource, Oblatix.ManicTime.Shared.AppSettings.IDynamicSettingsSourceUpdater
+    public class MigratorSettingsSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
     {
-        public MigratorSettingsSourceSource(Oblatix.ManicTime.Shared.DynamicSettings settings)
+        public MigratorSettingsSource(DynamicSettings settings)
             : base(settings) { }
 
         /// <summary>
         /// Applies the update synchronously and returns an already completed task. The cancellation
         /// token is not observed.
         /// </summary>
-        public System.Threading.Tasks.Task UpdateAsync(Oblatix.ManicTime.Shared.DynamicSettings settings, System.Threading.CancellationToken cancellationToken)
+        public Task UpdateAsync(DynamicSettings settings, CancellationToken cancellationToken)
         {
-            SettingsUpdater.dfa(this, settings);
-            return System.Threading.Tasks.Task.FromResult(true);
+            Replace(settings);
+            return Task.FromResult(true);
         }
     }
 }
