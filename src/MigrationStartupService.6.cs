@@ -33,13 +33,13 @@ internal partial class MigrationStartupService : IStartupService
         {
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20939)));
-            RecentSearches recentSearches = RecentSearchProvider.eov(owner.sourceDatabaseReader, this.Info, this.CancelToken);
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringTable.Get(20939)));
+            RecentSearches recentSearches = RecentSearchMigrator.LoadRecentSearches(owner.sourceDatabaseReader, this.Info, this.CancelToken);
             // With no recent searches in the old database nothing is written and the step
             // completes.
             if (recentSearches != null)
             {
-              ConfiguredTaskAwaitable.ConfiguredTaskAwaiter currentAwaiter = MigrationStepRunner.eox(owner.recentSearchesDatabase, recentSearches, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              ConfiguredTaskAwaitable.ConfiguredTaskAwaiter currentAwaiter = owner.recentSearchesDatabase.SaveAsync(recentSearches, this.CancelToken).ConfigureAwait(false).GetAwaiter();
               if (!currentAwaiter.IsCompleted)
               {
                 state = 0;
@@ -69,7 +69,7 @@ internal partial class MigrationStartupService : IStartupService
           if (state < 0 && this.disposable != null)
             this.disposable.Dispose();
         }
-        this.disposable = (IDisposable) null;
+        this.disposable = null;
       }
       catch (Exception ex)
       {
@@ -110,13 +110,13 @@ internal partial class MigrationStartupService : IStartupService
         {
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20871)));
-            QuickBooksSettings quickBooksSettings = QuickBooksSettingsProvider.eoz(owner.sourceDatabaseReader, this.CancelToken);
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringTable.Get(20871)));
+            QuickBooksSettings quickBooksSettings = QuickBooksSettingsMigrator.LoadQuickBooksSettings(owner.sourceDatabaseReader, this.CancelToken);
             // With no settings found in the old database nothing is written and the step
             // completes.
-            if ((object) quickBooksSettings != null)
+            if (quickBooksSettings != null)
             {
-              ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter currentAwaiter = QuickBooksSettingsTaskFactory.epb(owner.quickBooksSettingsDatabase, quickBooksSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              ConfiguredTaskAwaitable<QuickBooksSettings>.ConfiguredTaskAwaiter currentAwaiter = owner.quickBooksSettingsDatabase.SaveAsync(quickBooksSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
               if (!currentAwaiter.IsCompleted)
               {
                 state = 0;
@@ -144,7 +144,7 @@ internal partial class MigrationStartupService : IStartupService
           if (state < 0 && this.resource != null)
             this.resource.Dispose();
         }
-        this.resource = (IDisposable) null;
+        this.resource = null;
       }
       catch (Exception ex)
       {
@@ -187,16 +187,16 @@ internal partial class MigrationStartupService : IStartupService
           ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter currentAwaiter;
           if (state != 0)
           {
-            ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20821)));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringTable.Get(20821)));
             // Settings start from defaults and are passed by reference through four steps, so each
             // sees the changes of those before it; changing the order can change what is saved.
-            DynamicSettings dynamicSettings = DynamicSettingsDefaults.dig();
-            DynamicSettingsApplyWithBundle.epl(owner, this.Info, ref dynamicSettings, this.CancelToken);
-            DynamicSettingsApplyThird.epn(owner, ref dynamicSettings, this.CancelToken);
-            DynamicSettingsApplyFirst.epp(owner, ref dynamicSettings, this.CancelToken);
-            DynamicSettingsApplySecond.epr(owner, ref dynamicSettings, this.CancelToken);
+            DynamicSettings dynamicSettings = new DynamicSettings();
+            owner.MigrateServerSettings(this.Info, ref dynamicSettings, this.CancelToken);
+            owner.ApplyVersionSetting(ref dynamicSettings, this.CancelToken);
+            owner.ApplyTagShortcuts(ref dynamicSettings, this.CancelToken);
+            owner.ApplyPinnedTags(ref dynamicSettings, this.CancelToken);
             // The combined settings are saved once, after all four steps have run.
-            currentAwaiter = DynamicTaskFactory.ept(owner.settingsDatabase, dynamicSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+            currentAwaiter = owner.settingsDatabase.SaveAsync(dynamicSettings, this.CancelToken).ConfigureAwait(false).GetAwaiter();
             if (!currentAwaiter.IsCompleted)
             {
               state = 0;
@@ -223,7 +223,7 @@ internal partial class MigrationStartupService : IStartupService
           if (state < 0 && this.resource != null)
             this.resource.Dispose();
         }
-        this.resource = (IDisposable) null;
+        this.resource = null;
       }
       catch (Exception ex)
       {
@@ -275,10 +275,10 @@ internal partial class MigrationStartupService : IStartupService
           {
             if (state != 0)
             {
-              ErrorReporter.dgo(ExceptionFactory2.dtg(StringTable.Get(20848)));
-              Tuple<int, TagSourceInstanceDocument>[] loadedDocuments = DocumentListLoader.eqd(owner.sourceDatabaseReader, this.Info, this.CancelToken);
+              MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringTable.Get(20848)));
+              Tuple<int, TagSourceInstanceDocument>[] loadedDocuments = TagSourceHelper.CreateTagSourceInstanceDocuments(owner.sourceDatabaseReader, this.Info, this.CancelToken);
               // The map starts empty and is filled one entry per saved tag source document.
-              this.idMap = MigrationIdMapFactory.egq();
+              this.idMap = new Dictionary<int, int>();
               this.documents = loadedDocuments;
               this.documentIndex = 0;
             }
@@ -298,11 +298,11 @@ internal partial class MigrationStartupService : IStartupService
               else
               {
                 Tuple<int, TagSourceInstanceDocument> entry = this.documents[this.documentIndex];
-                this.tagId = TagDocumentIdExtractor.eqf(entry);
-                TagSourceInstanceDocument sourceInstanceDocument = TagDocumentExtractor.eqh(entry);
+                this.tagId = entry.Item1;
+                TagSourceInstanceDocument sourceInstanceDocument = entry.Item2;
                 // Documents are saved one at a time, in array order, each awaited before the next
                 // is read.
-                currentDocumentAwaiter = TagSourceInstanceReader.eqj(owner.tagSourceInstanceDatabase, sourceInstanceDocument, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+                currentDocumentAwaiter = owner.tagSourceInstanceDatabase.SaveAsync(sourceInstanceDocument, this.CancelToken).ConfigureAwait(false).GetAwaiter();
                 if (!currentDocumentAwaiter.IsCompleted)
                 {
                   state = 0;
@@ -316,13 +316,13 @@ internal partial class MigrationStartupService : IStartupService
               // The old tag id read before the save is mapped to the id from the saved document.
               // Every document must be saved and mapped before combinations are loaded, because
               // the combination loader reads this map.
-              ChangeValueWriter.dzy(this.idMap, this.tagId, TagIdConverter.eqt(savedDocument));
+              this.idMap[this.tagId] = savedDocument.Id;
               this.documentIndex += 1;
             }
             this.documents = null;
             // Combinations are built only after the loop above, so any old tag id they name can be
             // looked up in the finished map.
-            TagCombinationListDto[] loadedCombinations = TagCombinationLoader.eqv(owner.sourceDatabaseReader, this.idMap, this.CancelToken);
+            TagCombinationListDto[] loadedCombinations = TagSourceHelper.CreateTagSourceInstanceCacheDocuments(owner.sourceDatabaseReader, this.idMap, this.CancelToken);
             this.combinations = loadedCombinations;
             // The same index field is reused for the combination loop; it must be reset here or
             // combinations would start where the document count ended.
@@ -343,7 +343,7 @@ internal partial class MigrationStartupService : IStartupService
             else
             {
               TagCombinationListDto tagCombinationListDto = this.combinations[this.documentIndex];
-              currentCombinationAwaiter = TagDocumentTaskFactory.eqx(owner.tagCombinationListDatabase, tagCombinationListDto, this.CancelToken).ConfigureAwait(false).GetAwaiter();
+              currentCombinationAwaiter = owner.tagCombinationListDatabase.SaveAsync(tagCombinationListDto, this.CancelToken).ConfigureAwait(false).GetAwaiter();
               if (!currentCombinationAwaiter.IsCompleted)
               {
                 state = 1;
@@ -359,7 +359,7 @@ internal partial class MigrationStartupService : IStartupService
           // Both arrays and the map are dropped only after all writes finish, since a suspension
           // part way through still needs them on resume.
           this.combinations = null;
-          this.idMap = (Dictionary<int, int>) null;
+          this.idMap = null;
         }
         finally
         {
@@ -369,7 +369,7 @@ internal partial class MigrationStartupService : IStartupService
           if (state < 0 && this.resource != null)
             this.resource.Dispose();
         }
-        this.resource = (IDisposable) null;
+        this.resource = null;
       }
       catch (Exception ex)
       {
@@ -428,14 +428,14 @@ internal partial class MigrationStartupService : IStartupService
   {
     public string Name;
 
-    internal bool MatchesName(SourceFolder a) => NameEqualityComparer.eea(SourceFolderNameProvider.ern(a), this.Name);
+    internal bool MatchesName(SourceFolder a) => a.Key != this.Name;
   }
 
   internal sealed class FolderNameFilter
   {
     public string Name;
 
-    internal bool MatchesFilter(SourceFolder a) => EqualityHelper.dww(SourceFolderNameProvider.ern(a), this.Name);
+    internal bool MatchesFilter(SourceFolder a) => a.Key == this.Name;
   }
 
   internal sealed partial class SourceGroupLookup
@@ -513,28 +513,5 @@ internal partial class MigrationStartupService : IStartupService
     stateMachine.State = -1;
     stateMachine.Builder.Start<TagSourceStateMachine>(ref stateMachine);
     return stateMachine.Builder.Task;
-  }
-
-  // Each helper below stands for the one call to a private member that the settings step makes
-  // through it.
-
-  private static class DynamicSettingsApplyWithBundle
-  {
-    public static void epl(MigrationStartupService owner, MigrationInfo info, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.MigrateServerSettings(info, ref settings, cancellationToken);
-  }
-
-  private static class DynamicSettingsApplyThird
-  {
-    public static void epn(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyVersionSetting(ref settings, cancellationToken);
-  }
-
-  private static class DynamicSettingsApplyFirst
-  {
-    public static void epp(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyTagShortcuts(ref settings, cancellationToken);
-  }
-
-  private static class DynamicSettingsApplySecond
-  {
-    public static void epr(MigrationStartupService owner, ref DynamicSettings settings, CancellationToken cancellationToken) => owner.ApplyPinnedTags(ref settings, cancellationToken);
   }
 }

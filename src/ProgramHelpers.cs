@@ -11,7 +11,5 @@ internal static class ConsoleLogger
 /// </summary>
 internal static class ErrorReporter
 {
-    public static void dgo(ConsoleEntry entry) => MigratorConsoleWriter.Write(entry);
-
     public static void Report(Exception exception) => MigratorConsoleWriter.Write(new ConsoleEntry.Error(exception.Message));
 }
