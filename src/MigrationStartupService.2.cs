@@ -65,19 +65,19 @@ internal partial class MigrationStartupService : IStartupService
     }
 
     private Change[] BuildChanges(
-        string timelineOrigin,
-        ChangeLogSchema databaseStructure,
-        Dictionary<int, int> documentTimelineHashMap,
-        Dictionary<int, int> timelineDocumentsCountMap,
-        Dictionary<int, string> activeAndAwayLastChangeMap,
-        Dictionary<string, int> existingSuggestedHashes,
+        string timelineKey,
+        ChangeLogSchema changeLogSchema,
+        Dictionary<int, int> folderChangeIds,
+        Dictionary<int, int> groupChangeIds,
+        Dictionary<int, string> names,
+        Dictionary<string, int> groupKeyChangeIds,
         CancellationToken cancellationToken)
     {
         using (OperationScope.Begin("Reading change logs", null))
         {
             // The comparison is ordinal and case-sensitive against the schema name. Origins
             // matching neither schema fall through to an empty result.
-            if (timelineOrigin.Equals(ChangeLogSchemas.Document.Name.ToString()))
+            if (timelineKey.Equals(ChangeLogSchemas.Document.Name.ToString()))
             {
                 var keys = new[]
                 {
@@ -86,30 +86,30 @@ internal partial class MigrationStartupService : IStartupService
                 };
 
                 // ToDictionary throws if two folders share an Id.
-                var countedFolders = sourceDatabaseReader.GetFolders(keys, cancellationToken).ToDictionary(f => f.Id);
+                var folders = sourceDatabaseReader.GetFolders(keys, cancellationToken).ToDictionary(f => f.Id);
                 // These are the keys with no matching folder. The check must come before the loop
                 // below, whose First call would otherwise throw on a missing key.
                 var displayKeys = keys
-                    .Where(key => countedFolders.Values.All(f => f.Key != key))
+                    .Where(key => folders.Values.All(f => f.Key != key))
                     .Select(key => DocumentFolderKeys.GetDisplayKeyFromKeyHash(DocumentFolderKeys.GetKeyHashFromKey(key)))
                     .ToArray();
 
                 if (displayKeys.Any())
                     throw new MigratorException($"No valid critical timeline keys found by following keys '{string.Join(", ", displayKeys)}', but should've. Please contact Finkit support for further development.");
 
-                var cachedTimelines = new List<Change>();
-                var documentTimelineHash = default(RandomSequence);
-                var documentIdentity = 0;
+                var changes = new List<Change>();
+                var random = default(RandomSequence);
+                var changeId = 0;
 
-                // Folders are visited in key order, WebSites then Files. The hash and identity are
-                // passed by ref, so each call continues from the state the previous call left.
-                foreach (var folder in keys.Select(key => countedFolders.Values.First(f => f.Key == key)))
-                    TryAddFolderChange(timelineOrigin, folder.Id, documentTimelineHashMap, countedFolders, cachedTimelines, ref documentTimelineHash, ref documentIdentity);
+                // Folders are visited in key order, WebSites then Files. The sequence and change id
+                // are passed by ref, so each call continues from the state the previous call left.
+                foreach (var folder in keys.Select(key => folders.Values.First(f => f.Key == key)))
+                    TryAddFolderChange(timelineKey, folder.Id, folderChangeIds, folders, changes, ref random, ref changeId);
 
-                return cachedTimelines.ToArray();
+                return changes.ToArray();
             }
 
-            if (timelineOrigin.Equals(ChangeLogSchemas.ComputerUsage.Name.ToString()))
+            if (timelineKey.Equals(ChangeLogSchemas.ComputerUsage.Name.ToString()))
             {
                 var keys = new[]
                 {
@@ -119,54 +119,54 @@ internal partial class MigrationStartupService : IStartupService
                     ComputerUsageKeys.PowerOff,
                 };
 
-                var countedGroupIds = sourceDatabaseReader.GetGroups(keys, cancellationToken).ToDictionary(g => g.Id);
+                var groups = sourceDatabaseReader.GetGroups(keys, cancellationToken).ToDictionary(g => g.Id);
                 var displayKeys = keys
-                    .Where(key => countedGroupIds.Values.All(g => g.Key != key))
+                    .Where(key => groups.Values.All(g => g.Key != key))
                     .Select(key => ComputerUsageKeys.GetDisplayKeyFromKeyHash(ComputerUsageKeys.GetKeyHashFromKey(key)))
                     .ToArray();
 
                 if (displayKeys.Any())
                     throw new MigratorException($"No valid critical timeline keys found by following keys '{string.Join(", ", displayKeys)}', but should've. Please contact Finkit support for further development.");
 
-                var cachedTimelines = new List<Change>();
-                var documentTimelineHash = default(RandomSequence);
-                var documentIdentity = 0;
+                var changes = new List<Change>();
+                var random = default(RandomSequence);
+                var changeId = 0;
 
-                // Only folders not yet in the hash map are read, and Distinct means a folder
+                // Only folders not yet in the id map are read, and Distinct means a folder
                 // shared by several groups is read once.
-                var folderIds = countedGroupIds.Values
+                var folderIds = groups.Values
                     .Where(g => g.FolderId.HasValue)
                     .Select(g => g.FolderId.Value)
                     .Distinct()
-                    .Where(id => !documentTimelineHashMap.ContainsKey(id))
+                    .Where(id => !folderChangeIds.ContainsKey(id))
                     .ToArray();
 
-                var folderMap = new Dictionary<int, SourceFolder>();
+                var folders = new Dictionary<int, SourceFolder>();
 
-                // When no group has a mapped folder, the read is skipped and folderMap stays
+                // When no group has a mapped folder, the read is skipped and folders stays
                 // empty.
                 if (folderIds.Any())
                 {
                     // Add the computer usage folders required for reading these folders.
-                    folderMap.AddRange(sourceDatabaseReader.GetFolders(folderIds, cancellationToken).ToDictionary(f => f.Id));
+                    folders.AddRange(sourceDatabaseReader.GetFolders(folderIds, cancellationToken).ToDictionary(f => f.Id));
                 }
 
-                foreach (var group in keys.Select(key => countedGroupIds.Values.First(g => g.Key == key)))
+                foreach (var group in keys.Select(key => groups.Values.First(g => g.Key == key)))
                     TryAddGroupChange(
-                        timelineOrigin,
-                        databaseStructure,
+                        timelineKey,
+                        changeLogSchema,
                         group.Id,
-                        documentTimelineHashMap,
-                        timelineDocumentsCountMap,
-                        activeAndAwayLastChangeMap,
-                        countedGroupIds,
-                        folderMap,
-                        cachedTimelines,
-                        existingSuggestedHashes,
-                        ref documentTimelineHash,
-                        ref documentIdentity);
+                        folderChangeIds,
+                        groupChangeIds,
+                        names,
+                        groups,
+                        folders,
+                        changes,
+                        groupKeyChangeIds,
+                        ref random,
+                        ref changeId);
 
-                return cachedTimelines.ToArray();
+                return changes.ToArray();
             }
 
             return Array.Empty<Change>();
@@ -174,39 +174,39 @@ internal partial class MigrationStartupService : IStartupService
     }
 
     /// <summary>
-    /// The hash and identity are value parameters, so any reassignment made by the calls below does
-    /// not reach the caller.
+    /// The sequence and change id are value parameters, so any reassignment made by the calls below
+    /// does not reach the caller.
     /// </summary>
-    private Change[] BuildFolderChanges(string origin, int migratorHash, Dictionary<int, int> documentTimelineHashMap, RandomSequence documentTimelineHash, int documentIdentity, CancellationToken cancellationToken)
+    private Change[] BuildFolderChanges(string timelineKey, int timelineId, Dictionary<int, int> folderChangeIds, RandomSequence random, int changeId, CancellationToken cancellationToken)
     {
         using (OperationScope.Begin("Reading folders", null))
         {
-            var folders = sourceDatabaseReader.GetFolders(migratorHash, cancellationToken).ToArray();
+            var folders = sourceDatabaseReader.GetFolders(timelineId, cancellationToken).ToArray();
             var folderIds = folders
                 .Select(f => f.Id)
                 .Distinct()
-                .Where(id => !documentTimelineHashMap.ContainsKey(id))
+                .Where(id => !folderChangeIds.ContainsKey(id))
                 .ToArray();
 
-            // If every folder read has an entry in the hash map already, no changes are produced.
+            // If every folder read has an entry in the id map already, no changes are produced.
             if (!folderIds.Any())
                 return Array.Empty<Change>();
 
-            var cachedTimelines = new List<Change>();
+            var changes = new List<Change>();
 
-            // Every folder Id is passed, but the dictionary holds only folders not yet in the hash
+            // Every folder Id is passed, but the dictionary holds only folders not yet in the id
             // map.
             foreach (var folder in folders)
                 TryAddFolderChange(
-                    origin,
+                    timelineKey,
                     folder.Id,
-                    documentTimelineHashMap,
+                    folderChangeIds,
                     folders.Where(f => folderIds.Contains(f.Id)).ToDictionary(f => f.Id),
-                    cachedTimelines,
-                    ref documentTimelineHash,
-                    ref documentIdentity);
+                    changes,
+                    ref random,
+                    ref changeId);
 
-            return cachedTimelines.ToArray();
+            return changes.ToArray();
         }
     }
 }

@@ -18,14 +18,14 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 
 internal partial class MigrationStartupService : IStartupService
 {
-    private async Task<Tuple<ChangeLog, EntityKeyItem[]>> InternalMigrateAsync(
+    private async Task<Tuple<ChangeLog, EntityKeyItem[]>> MigrateTimelineAsync(
         Timeline timeline,
         IDatabaseTransaction transaction,
         CancellationToken cancellationToken,
         int activityCount,
         int totalActivityCount,
         SourceTimeline sourceTimeline,
-        Dictionary<int, int> pageIndexes)
+        Dictionary<int, int> activityChangeIds)
     {
         var arguments = new MigrationArguments();
         arguments.Owner = this;
@@ -54,30 +54,30 @@ internal partial class MigrationStartupService : IStartupService
                 .GetChangeLogAsync(transaction, timeline.Id, cancellationToken)
                 .ConfigureAwait(false);
 
-            var changeLogIds = new Dictionary<int, int>();
-            var entityIds = new Dictionary<int, int>();
-            var entityKeys = new Dictionary<int, int>();
-            var entityNames = new Dictionary<int, string>();
-            // Type codes match names without regard to case, but type names use the default
+            var folderChangeIds = new Dictionary<int, int>();
+            var groupChangeIds = new Dictionary<int, int>();
+            var groupListChangeIds = new Dictionary<int, int>();
+            var names = new Dictionary<int, string>();
+            // Group keys match without regard to case, but group list keys use the default
             // case-sensitive comparer.
-            var typeCodes = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-            var typeNames = new Dictionary<string, int>();
+            var groupKeyChangeIds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            var groupListKeyChangeIds = new Dictionary<string, int>();
 
             context.ChangeLog = changeLog;
             context.PendingChanges = new List<Change>();
             context.EntityKeyItems = new List<EntityKeyItem>();
-            context.PendingCount = 0;
+            context.LastContentId = 0;
             context.WrittenCount = 0;
 
-            Action<Change> changeHandler = context.AddChange;
+            Action<Change> addChange = context.AddChange;
 
             var oldChanges = BuildChanges(
                 sourceTimeline.GetSchemaName(),
                 timeline.TimelineKey,
-                changeLogIds,
-                entityIds,
-                entityNames,
-                typeCodes,
+                folderChangeIds,
+                groupChangeIds,
+                names,
+                groupKeyChangeIds,
                 cancellationToken);
 
             var firstOld = oldChanges.FirstOrDefault();
@@ -88,12 +88,12 @@ internal partial class MigrationStartupService : IStartupService
             var lastOld = oldChanges.LastOrDefault();
             RandomSequence sequenceOfLast = lastOld == null ? null : lastOld.Sequence;
             var maxChangeVersion = oldChanges.Any() ? oldChanges.Max(c => c.Version) : 0;
-            oldChanges.Each(changeHandler);
+            oldChanges.Each(addChange);
 
             var newChanges = BuildFolderChanges(
                 sourceTimeline.GetSchemaName(),
                 sourceTimeline.TimelineId,
-                changeLogIds,
+                folderChangeIds,
                 sequenceOfLast,
                 maxChangeVersion,
                 cancellationToken);
@@ -104,14 +104,14 @@ internal partial class MigrationStartupService : IStartupService
                 sequenceOfFirst = firstNew == null ? null : firstNew.Sequence;
             }
             var lastNew = newChanges.LastOrDefault();
-            // When there are no new changes, the last sequence from the tag changes is kept.
+            // When there are no new changes, the last sequence from the key changes is kept.
             sequenceOfLast = (lastNew == null ? null : lastNew.Sequence) ?? sequenceOfLast;
 
-            // When there are no new changes, the version from the tag changes is kept; it is 0
+            // When there are no new changes, the version from the key changes is kept; it is 0
             // when both lists are empty.
             maxChangeVersion = newChanges.Any() ? newChanges.Max(c => c.Version) : maxChangeVersion;
 
-            newChanges.Each(changeHandler);
+            newChanges.Each(addChange);
 
             var activityScope = OperationScope.Begin(StringTable.Get(20614), null);
             Task writeTask = null;
@@ -124,7 +124,7 @@ internal partial class MigrationStartupService : IStartupService
                 {
                     while (activityBatches.MoveNext())
                     {
-                        var array = activityBatches.Current;
+                        var activities = activityBatches.Current;
                         // The scope opened after the previous batch covers reading the next batch
                         // from the source, so it is closed once that batch is in hand and reopened
                         // after the write starts.
@@ -136,20 +136,20 @@ internal partial class MigrationStartupService : IStartupService
                             var changeList = BuildChanges(
                                 sourceTimeline.GetSchemaName(),
                                 timeline.TimelineKey,
-                                array,
-                                changeLogIds,
-                                entityIds,
-                                entityKeys,
-                                entityNames,
-                                typeCodes,
-                                typeNames,
-                                pageIndexes,
+                                activities,
+                                folderChangeIds,
+                                groupChangeIds,
+                                groupListChangeIds,
+                                names,
+                                groupKeyChangeIds,
+                                groupListKeyChangeIds,
+                                activityChangeIds,
                                 sequenceOfLast,
                                 maxChangeVersion,
                                 cancellationToken);
 
-                            // The first sequence is taken from activities only when neither tag
-                            // changes nor timeline changes produced any entry.
+                            // The first sequence is taken from activities only when neither key
+                            // changes nor folder changes produced any entry.
                             if (sequenceOfFirst == null)
                                 sequenceOfFirst = changeList.FirstOrDefault()?.Sequence;
                             // Each batch carries the last sequence and highest version forward so
@@ -158,7 +158,7 @@ internal partial class MigrationStartupService : IStartupService
                             sequenceOfLast = changeList.LastOrDefault()?.Sequence ?? sequenceOfLast;
 
                             maxChangeVersion = changeList.Select(c => c.Version).DefaultIfEmpty(maxChangeVersion).Max();
-                            changeList.Each(changeHandler);
+                            changeList.Each(addChange);
                         }
 
                         using (OperationScope.Begin(StringTable.Get(20666), null))
@@ -203,17 +203,17 @@ internal partial class MigrationStartupService : IStartupService
             using (OperationScope.Begin(StringTable.Get(20723), null))
             {
                 // Final save with the flag set to true, which flushes whatever the background
-                // writes left pending; the count it returns feeds the sequence increment below.
+                // writes left pending; the last content id it returns sets the sequence below.
                 var saved = await SaveChangesAsync(
                         transaction,
                         context.PendingChanges,
-                        context.PendingCount,
+                        context.LastContentId,
                         context.ChangeLog.Schema,
                         context.ChangeLog.ChangeLog.Id,
                         true,
                         cancellationToken)
                     .ConfigureAwait(false);
-                context.PendingCount = saved.Item1;
+                context.LastContentId = saved.Item1;
             }
 
             context.Progress(activityCount);
@@ -233,14 +233,14 @@ internal partial class MigrationStartupService : IStartupService
                     .ConfigureAwait(false);
             }
 
-            // The sequence is advanced only when the final save reports a positive pending count.
-            if (context.PendingCount > 0)
+            // The sequence is set only when the final save reports a positive last content id.
+            if (context.LastContentId > 0)
             {
                 await targetCoreDatabase
                     .SetSequenceAsync(
                         transaction,
                         TargetCoreDatabase.GetContentSequenceName(context.ChangeLog.ChangeLog.Id),
-                        context.PendingCount,
+                        context.LastContentId,
                         cancellationToken)
                     .ConfigureAwait(false);
             }

@@ -15,60 +15,60 @@ internal partial class MigrationStartupService : IStartupService
 {
     /// <summary>
     /// Moves whole chunks from the queue into the target in one transaction and returns the last
-    /// chunk id written and the number of event changes written.
+    /// content id written and the number of event changes written.
     /// </summary>
-    private async Task<Tuple<int, int>> MigrateChangeLogsInTransaction(
-        ConcurrentQueue<Change> cq, int firstChangeLogId, bool openEnded,
+    private async Task<Tuple<int, int>> WriteContentRowsAsync(
+        ConcurrentQueue<Change> queue, int lastContentId, bool drain,
         IDatabaseTransaction transaction,
-        string folderName,
-        int bulkSize,
+        string changeLogKey,
+        int chunkSize,
         CancellationToken cancellationToken)
     {
-        int changeLogIdMax = firstChangeLogId;
-        int changeLogProcessedCount = 0;
+        int contentId = lastContentId;
+        int eventCount = 0;
 
-        List<Change[]> chs = new List<Change[]>();
+        List<Change[]> chunks = new List<Change[]>();
 
-        // When not open-ended, a remainder smaller than bulkSize stays queued for a later call.
-        // When open-ended, the queue is drained and that remainder goes one change per chunk. With
-        // bulkSize 100 and 250 queued that gives 100, 100, then fifty single chunks.
-        while (cq.Count >= (openEnded ? 1 : bulkSize))
+        // When not draining, a remainder smaller than chunkSize stays queued for a later call.
+        // When draining, the queue is emptied and that remainder goes one change per chunk. With
+        // chunkSize 100 and 250 queued that gives 100, 100, then fifty single chunks.
+        while (queue.Count >= (drain ? 1 : chunkSize))
         {
-            var x = cq.Count >= bulkSize ? bulkSize : 1;
-            chs.Add(cq.DequeueRange(x).ToArray());
+            var size = queue.Count >= chunkSize ? chunkSize : 1;
+            chunks.Add(queue.DequeueRange(size).ToArray());
         }
 
-        // Conversion runs in parallel, so ordering by index restores queue order before chunk ids
-        // are assigned.
-        var bufferStorageValues = chs
-            .Select((values, index) => new { index, values })
+        // Conversion runs in parallel, so ordering by index restores queue order before content
+        // ids are assigned.
+        var contents = chunks
+            .Select((changes, index) => new { index, changes })
             .AsParallel()
             .Select(x => new
             {
                 x.index,
-                x.values,
-                value = ChangeLogsBackupConverter.ToChangeLogBackup(x.values)
+                x.changes,
+                content = ChangeLogsBackupConverter.ToChangeLogBackup(x.changes)
             })
             .OrderBy(x => x.index)
             .ToArray();
 
-        foreach (var bufferStorageValue in bufferStorageValues)
+        foreach (var chunk in contents)
         {
-            // Chunk ids start at firstChangeLogId + 1. With no chunks, firstChangeLogId is
+            // Content ids start at lastContentId + 1. With no chunks, lastContentId is
             // returned unchanged.
-            await targetCoreDatabase.CreateContentRowAsync(transaction, folderName, ++changeLogIdMax,
-                bufferStorageValue.value, cancellationToken).ConfigureAwait(false);
+            await targetCoreDatabase.CreateContentRowAsync(transaction, changeLogKey, ++contentId,
+                chunk.content, cancellationToken).ConfigureAwait(false);
 
             // Every chunk holds at least one change, so Last() has an element here.
-            await targetCoreDatabase.CreateChangeRowAsync(transaction, folderName,
-                bufferStorageValue.values.Last().Id, changeLogIdMax, cancellationToken).ConfigureAwait(false);
+            await targetCoreDatabase.CreateChangeRowAsync(transaction, changeLogKey,
+                chunk.changes.Last().Id, contentId, cancellationToken).ConfigureAwait(false);
 
-            changeLogProcessedCount +=
-                bufferStorageValue.values.Count(x => x is Change.EventChange ||
-                                                     x is Change.TimelineEventChange ||
-                                                     x is Change.TimelineEventArchived);
+            eventCount +=
+                chunk.changes.Count(x => x is Change.EventChange ||
+                                         x is Change.TimelineEventChange ||
+                                         x is Change.TimelineEventArchived);
         }
 
-        return Tuple.Create(changeLogIdMax, changeLogProcessedCount);
+        return Tuple.Create(contentId, eventCount);
     }
 }

@@ -77,7 +77,7 @@ internal partial class MigrationStartupService : IStartupService
                 var timeline = await timelineService.CreateTimelineAsync(transaction,
                     migrationInfo.SourceTimelineIdToTargetTimelineMap[sourceTimeline.Id].TimelineKey, sourceTimeline.GetSchemaName(),
                     cancellationToken).ConfigureAwait(false);
-                var migrated = await InternalMigrateAsync(timeline, transaction, cancellationToken, activityCounts[sourceTimeline.Id],
+                var migrated = await MigrateTimelineAsync(timeline, transaction, cancellationToken, activityCounts[sourceTimeline.Id],
                     activityCounts.Values.Sum(), sourceTimeline, pageIndexes).ConfigureAwait(false);
 
                 // A timeline with no activities gives null, and its change log is rolled back.
@@ -173,7 +173,7 @@ internal partial class MigrationStartupService : IStartupService
             changes.Clear();
         }
 
-        var saved = await MigrateChangeLogsInTransaction(queue, lastContentId, drain, transaction, changeLogKey, ChangesPerContentRow, cancellationToken)
+        var saved = await WriteContentRowsAsync(queue, lastContentId, drain, transaction, changeLogKey, ChangesPerContentRow, cancellationToken)
             .ConfigureAwait(false);
 
         lock (changes)
@@ -195,7 +195,7 @@ internal partial class MigrationStartupService : IStartupService
 
     /// <summary>
     /// One timeline's migration: its change log, the changes waiting to be written, the entity keys
-    /// of the changes, the last content id written (PendingCount) and the events written.
+    /// of the changes, the last content id written and the events written.
     /// </summary>
     private class MigrationContext
     {
@@ -209,7 +209,7 @@ internal partial class MigrationStartupService : IStartupService
 
         public List<EntityKeyItem> EntityKeyItems { get; set; }
 
-        public int PendingCount { get; set; }
+        public int LastContentId { get; set; }
 
         public int WrittenCount { get; set; }
 
@@ -232,9 +232,9 @@ internal partial class MigrationStartupService : IStartupService
         /// </summary>
         public async Task WriteChangesAsync()
         {
-            var saved = await Arguments.Owner.SaveChangesAsync(Arguments.Transaction, PendingChanges, PendingCount, ChangeLog.Schema,
+            var saved = await Arguments.Owner.SaveChangesAsync(Arguments.Transaction, PendingChanges, LastContentId, ChangeLog.Schema,
                 ChangeLog.ChangeLog.Id, false, Arguments.CancellationToken).ConfigureAwait(false);
-            PendingCount = saved.Item1;
+            LastContentId = saved.Item1;
             WrittenCount += saved.Item2;
             Progress(WrittenCount);
         }
