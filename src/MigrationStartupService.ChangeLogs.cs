@@ -98,11 +98,6 @@ internal partial class MigrationStartupService : IStartupService
         await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
     }
 
-    private Task ReportStatisticsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
-    {
-        return MigrateStatisticsAsync(migrationInfo, cancellationToken);
-    }
-
     /// <summary>
     /// Writes the group with the given id, after its folder, returning false when the source lacks
     /// it. A group whose folder cannot be written is written without one. Groups are written once

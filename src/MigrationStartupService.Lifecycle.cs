@@ -24,14 +24,14 @@ internal partial class MigrationStartupService : IStartupService
 		await InitializeAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await ReadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 		await MigrateChangeLogsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
-		await ReportStatisticsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+		await MigrateStatisticsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
 
 		// Every step succeeded: MigrateConfigurationStartupService finalizes the run when it stops.
 		MigrationResult.Completed = true;
 
 		Console.CursorVisible = true;
 
-		return default(StartupServiceStartResult);
+		return StartupServiceStartResult.Continue;
 	}
 
 	public Task StopAsync(CancellationToken cancellationToken)

@@ -164,7 +164,7 @@ internal partial class MigrationStartupService : IStartupService
   }
 
   [StructLayout(LayoutKind.Auto)]
-  private struct CommitStateMachine : IAsyncStateMachine
+  private struct SettingsStateMachine : IAsyncStateMachine
   {
     public int State;
     public AsyncTaskMethodBuilder Builder;
@@ -202,7 +202,7 @@ internal partial class MigrationStartupService : IStartupService
               state = 0;
               this.State = 0;
               this.taskAwaiter = currentAwaiter;
-              this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter, CommitStateMachine>(ref currentAwaiter, ref this);
+              this.Builder.AwaitUnsafeOnCompleted<ConfiguredTaskAwaitable<DynamicSettings>.ConfiguredTaskAwaiter, SettingsStateMachine>(ref currentAwaiter, ref this);
               return;
             }
           }
@@ -490,13 +490,13 @@ internal partial class MigrationStartupService : IStartupService
   /// </summary>
   private Task MigrateSettingsAsync(MigrationInfo info, CancellationToken cancellationToken)
   {
-    CommitStateMachine stateMachine = new CommitStateMachine();
+    SettingsStateMachine stateMachine = new SettingsStateMachine();
     stateMachine.Builder = AsyncTaskMethodBuilder.Create();
     stateMachine.Owner = this;
     stateMachine.Info = info;
     stateMachine.CancelToken = cancellationToken;
     stateMachine.State = -1;
-    stateMachine.Builder.Start<CommitStateMachine>(ref stateMachine);
+    stateMachine.Builder.Start<SettingsStateMachine>(ref stateMachine);
     return stateMachine.Builder.Task;
   }
 

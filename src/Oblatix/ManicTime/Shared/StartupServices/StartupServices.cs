@@ -14,9 +14,6 @@ namespace Oblatix.ManicTime.Shared.StartupServices
         Task StopAsync(CancellationToken cancellationToken);
     }
 
-    /// <summary>
-    /// Continue must stay the default value: a service may return default(StartupServiceStartResult).
-    /// </summary>
     public enum StartupServiceStartResult
     {
         Continue,

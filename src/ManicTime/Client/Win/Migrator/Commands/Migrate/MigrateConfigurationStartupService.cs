@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
     /// </summary>
     public class MigrateConfigurationStartupService : IStartupService
     {
-        private const string MigratorSourceDbPath = "ManicTime.sdf";
+        private const string MigratorSourceDbName = "ManicTime.sdf";
         private const string MigratorTargetDbName = "ManicTimeCore.db";
 
         private readonly GlobalAppSettings _appSettings;
@@ -44,7 +44,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
             var settingsSnapshot = _appSettings.CreateSnapshot();
             // Without a DatabaseLocation setting, the default source file in the data directory is
             // used.
-            var sourceDbName = settingsSnapshot.Settings["DatabaseLocation"]?.ToString() ?? MigratorSourceDbPath;
+            var sourceDbName = settingsSnapshot.Settings["DatabaseLocation"]?.ToString() ?? MigratorSourceDbName;
 
             _sourceDbPath = Path.Combine(settingsSnapshot.DataDirectory, sourceDbName);
             // Both paths go into a temp directory under the database directory, named after the
@@ -106,7 +106,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
             using (var settingsUpdater = await _appSettings.CreateUpdaterAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 settingsUpdater.Set("DatabaseInitializationDatabaseCreationDirectory", "");
-                settingsUpdater.Set("DatabasePath", connectionString);
+                settingsUpdater.Set(AppSettingKey.LocalDataConnectionString, connectionString);
                 await settingsUpdater.SaveAsync(cancellationToken).ConfigureAwait(false);
             }
 

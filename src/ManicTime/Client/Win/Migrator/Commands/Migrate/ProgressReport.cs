@@ -7,7 +7,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 {
     public class ProgressReport
     {
-        private int _pr;
+        private int _lastProgress;
         private readonly List<ProgressItem> _progressParts = new List<ProgressItem>();
         internal class ProgressItem
         {
@@ -29,11 +29,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
             ProgressItem progressPart = new ProgressItem();
             _progressParts.Add(progressPart);
 
-            return progressLine =>
+            return value =>
             {
                 // Values are clamped to the range 0 to totalValue, so a share never exceeds
                 // totalPct.
-                progressPart.Progress = Math.Max(Math.Min(progressLine, totalValue), 0L) * totalPct / totalValue;
+                progressPart.Progress = Math.Max(Math.Min(value, totalValue), 0L) * totalPct / totalValue;
                 ReportProgress(Convert.ToInt32(_progressParts.Sum(x => x.Progress)));
             };
         }
@@ -48,10 +48,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         /// </summary>
         private void ReportProgress(int progress)
         {
-            if (_pr == progress)
+            if (_lastProgress == progress)
                 return;
 
-            _pr = progress;
+            _lastProgress = progress;
 
             ConsoleEntry.ReplaceOrWriteLine($@"{progress}% - migrated.");
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Services;
 using Shared.Storage.DocumentDb;
@@ -88,17 +87,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             CancellationToken cancellationToken)
         {
             return _documentDatabase.CreateAsync(transaction, new DatabaseSettings { Settings = settings }, cancellationToken);
-        }
-
-        /// <summary>
-        /// The view timeline's values, as the timeline's plugin gives them.
-        /// </summary>
-        private static bool CreateSharedTimelineEntity(SourceTimeline sourceTimeline, string timelineKey,
-            MigrationInfo migrationInfo, out string viewTimelineKey, out string sourceAddress, out string schemaName,
-            out Dictionary<string, object> properties)
-        {
-            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo,
-                out viewTimelineKey, out sourceAddress, out schemaName, out properties);
         }
 
         public class DatabaseSettings

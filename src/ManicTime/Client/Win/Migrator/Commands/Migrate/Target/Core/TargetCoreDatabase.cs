@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
 using ManicTime.Client.Win.Migrator.Infrastructure;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Services;
@@ -70,23 +71,23 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         {
             // When no shared timeline entity is produced, the result is a completed task with null
             // and nothing is written, so callers must expect null.
-            if (!CreateSharedTimelineEntity(sourceTimeline, timelineKey, migrationInfo, out var timelineName,
-                out var sharedTimelineId, out var timelineState, out var metadata))
+            if (!TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out var viewTimelineKey,
+                out var sourceAddress, out var schemaName, out var properties))
                 return Task.FromResult<ViewTimeline>(null);
 
             using (OperationScope.Begin(nameof(CreateViewTimelineAsync), null))
             {
                 var timeline = new ViewTimeline()
                 {
-                    TimelineKey = timelineName,
-                    SchemaName = timelineState,
+                    TimelineKey = viewTimelineKey,
+                    SchemaName = schemaName,
                     BaseSchemaName = sourceTimeline.GenericTypeName,
                     DisplayName = sourceTimeline.DisplayName,
                     DisplayOrder = sourceTimeline.DisplayOrder,
                     SourceType = sourceTimeline.SourceTypeName,
-                    SourceAddress = sharedTimelineId,
+                    SourceAddress = sourceAddress,
                     UpdateInterval = sourceTimeline.UpdateInterval,
-                    Properties = metadata,
+                    Properties = properties,
                 };
 
                 return _documentDatabase.CreateAsync(transaction, timeline, cancellationToken);
@@ -112,7 +113,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         /// The sequence given becomes the row's Sequence, linking that position in the change log
         /// to its content row.
         /// </summary>
-        public Task CreateChangeRowAsync(IDatabaseTransaction transaction, string changeLogkey, int lastSequence,
+        public Task CreateChangeRowAsync(IDatabaseTransaction transaction, string changeLogKey, int lastSequence,
             int contentId,
             CancellationToken cancellationToken)
         {
@@ -120,7 +121,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 // Only the table name is put into the SQL text; the sequence and content id go in
                 // as parameters.
-                var sql = $@"insert into {EntityNameHelper.GetChangeTableName(changeLogkey)} (Sequence, ContentId) values (@Sequence, @ContentId);";
+                var sql = $@"insert into {EntityNameHelper.GetChangeTableName(changeLogKey)} (Sequence, ContentId) values (@Sequence, @ContentId);";
                 return transaction.ExecuteAsync(sql,
                     new DbQueryParameter[]
                     {   

@@ -12,8 +12,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch
 
 			// The table for RecentSearches is configured when the object is built, so SaveAsync
 			// can run without setting it up first.
-			var createSourceDocumentsTableSql = DocumentConfiguration.Create<RecentSearches>();
-			_documentDatabase.Configure(createSourceDocumentsTableSql);
+			var configuration = DocumentConfiguration.Create<RecentSearches>();
+			_documentDatabase.Configure(configuration);
 		}
 
 		private readonly DocumentDatabase _documentDatabase;

@@ -24,7 +24,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics
                 .AlwaysQueryableBy(x => x.UpdatedUtcTime, false)
                 .AlwaysQueryableBy(x => x.Timestamp)
                 .AddBeforeSaveHandler((s, metadata) => s.SetMetadata(
-                    Convert.ToInt32(metadata.Key),
+                    metadata.Key,
                     metadata.Timestamp,
                     metadata.StorageTimeUtc))
             );

@@ -14,31 +14,31 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.AutoTagT
 		public static bool MigrateTargetValues(string textData,
 			out Dictionary<string, object> properties)
 		{
-			var sourceMovesTextData = JsonSerializer.Deserialize<AutoTagTimelineTextData>(textData);
+			var sourceAutoTagTimelineTextData = JsonSerializer.Deserialize<AutoTagTimelineTextData>(textData);
 
 			properties = new Dictionary<string, object>();
-			properties["File"] = sourceMovesTextData.File;
-			properties["FileName"] = sourceMovesTextData.FileName;
-			properties["EditUrl"] = sourceMovesTextData.EditUrl;
+			properties["File"] = sourceAutoTagTimelineTextData.File;
+			properties["FileName"] = sourceAutoTagTimelineTextData.FileName;
+			properties["EditUrl"] = sourceAutoTagTimelineTextData.EditUrl;
 			// A source with no Active value migrates as active.
-			properties["Active"] = sourceMovesTextData.Active ?? true;
+			properties["Active"] = sourceAutoTagTimelineTextData.Active ?? true;
 
 			// Null filters are left out entirely, so the absence of a key is what means "not set".
-			if (sourceMovesTextData.TaskIncludeMask != null)
+			if (sourceAutoTagTimelineTextData.TaskIncludeMask != null)
 			{
-				properties["TaskIncludeMask"] = sourceMovesTextData.TaskIncludeMask;
+				properties["TaskIncludeMask"] = sourceAutoTagTimelineTextData.TaskIncludeMask;
 			}
-			if (sourceMovesTextData.TaskIncludeRegex != null)
+			if (sourceAutoTagTimelineTextData.TaskIncludeRegex != null)
 			{
-				properties["TaskIncludeRegex"] = sourceMovesTextData.TaskIncludeRegex;
+				properties["TaskIncludeRegex"] = sourceAutoTagTimelineTextData.TaskIncludeRegex;
 			}
-			if (sourceMovesTextData.TaskExcludeRegex != null)
+			if (sourceAutoTagTimelineTextData.TaskExcludeRegex != null)
 			{
-				properties["TaskExcludeRegex"] = sourceMovesTextData.TaskExcludeRegex;
+				properties["TaskExcludeRegex"] = sourceAutoTagTimelineTextData.TaskExcludeRegex;
 			}
-			if (sourceMovesTextData.AfterLastChange != null)
+			if (sourceAutoTagTimelineTextData.AfterLastChange != null)
 			{
-				properties["AfterLastChange"] = sourceMovesTextData.AfterLastChange;
+				properties["AfterLastChange"] = sourceAutoTagTimelineTextData.AfterLastChange;
 			}
 			return true;
 		}

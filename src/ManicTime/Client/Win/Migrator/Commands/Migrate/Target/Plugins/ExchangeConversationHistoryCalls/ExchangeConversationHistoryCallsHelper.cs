@@ -13,11 +13,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.Exchange
 		public static bool MigrateTargetValues(string textData,
 			out Dictionary<string, object> properties)
 		{
-			var sourceMovesTextData = JsonSerializer.Deserialize<ExchangeConversationHistoryCallsTextData>(textData);
+			var sourceExchangeConversationHistoryCallsTextData = JsonSerializer.Deserialize<ExchangeConversationHistoryCallsTextData>(textData);
 
 			properties = new Dictionary<string, object>();
-			properties["CalendarSubject"] = sourceMovesTextData.CalendarSubject;
-			properties["OriginalEmailAddress"] = sourceMovesTextData.OriginalEmailAddress;
+			properties["CalendarSubject"] = sourceExchangeConversationHistoryCallsTextData.CalendarSubject;
+			properties["OriginalEmailAddress"] = sourceExchangeConversationHistoryCallsTextData.OriginalEmailAddress;
 			return true;
 		}
 		#endregion //Static Functions

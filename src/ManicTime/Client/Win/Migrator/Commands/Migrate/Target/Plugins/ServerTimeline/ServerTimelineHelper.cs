@@ -29,16 +29,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTi
 				return false;
 			}
 
-			if (int.TryParse(addressSplit[0], out var serverTimelineId))
+			if (int.TryParse(addressSplit[0], out var sourceServerId))
 			{
-				if (migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(serverTimelineId, out var serverTimelineKey))
+				if (migrationInfo.SourceServerIdToTargetServerIdMap.TryGetValue(sourceServerId, out var targetServerId))
 				{
 					var targetKey = addressSplit[1];
 					timelineKey = targetKey;
 					// This guard keeps target timeline keys unique across the migration.
 					if (!migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(v => v.TimelineKey == targetKey))
 					{
-						sourceAddress = $"{serverTimelineKey}:{timelineKey}";
+						sourceAddress = $"{targetServerId}:{timelineKey}";
 					}
 					else
 					{
