@@ -40,7 +40,7 @@ static class TimesheetMigration
         timeSheet.DateRangeStart = sourceTimeSheetView?.From.ToString();
         timeSheet.DateRangeEnd = sourceTimeSheetView?.To.ToString();
 
-        timeSheet.ExclusionType = (int) sourceTimeSheet.ExclusionType;
+        timeSheet.ExclusionType = sourceTimeSheet.ExclusionType;
         // The excluded tags, the tagging and the filter may each be null, as may their lists; a
         // missing one gives the defaults.
         timeSheet.ExcludedTagsFilterType = sourceTimeSheet.ExcludedTagsFilter?.FilterType ?? 0;

@@ -336,11 +336,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     }
                     if (this.rows.MoveNext())
                     {
-                        object[] objArray = this.rows.Current;
+                        object[] row = this.rows.Current;
                         this.cancelToken.ThrowIfCancellationRequested();
                         // Each row's parent links come from the prebuilt lookup keyed by the row's
                         // first column, so no query runs per row.
-                        this.current = new SourceGroupList(Convert.ToInt32(objArray[0]), Convert.ToBoolean(objArray[1]), objArray[2].ToInt32OrNull(), this.groupLookup.GetValueOrDefault(Convert.ToInt32(objArray[0])));
+                        this.current = new SourceGroupList(Convert.ToInt32(row[0]), Convert.ToBoolean(row[1]), row[2].ToInt32OrNull(), this.groupLookup.GetValueOrDefault(Convert.ToInt32(row[0])));
                         this.state = 1;
                         finished = true;
                         return true;
@@ -399,23 +399,23 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             [DebuggerHidden]
             System.Collections.Generic.IEnumerator<SourceGroupList> System.Collections.Generic.IEnumerable<SourceGroupList>.GetEnumerator()
             {
-                SourceDatabaseReader.GroupListEnumerator sourceGroupListFactory;
+                SourceDatabaseReader.GroupListEnumerator enumerator;
                 // Same reuse rule as the activity reader: first use on the creating thread returns
                 // this object, and every other call gets a new one with the group ids and token
                 // copied over.
                 if (this.state == -2 && this.ownerThreadId == Environment.CurrentManagedThreadId)
                 {
                     this.state = 0;
-                    sourceGroupListFactory = this;
+                    enumerator = this;
                 }
                 else
-                    sourceGroupListFactory = new SourceDatabaseReader.GroupListEnumerator(0)
+                    enumerator = new SourceDatabaseReader.GroupListEnumerator(0)
                     {
                         Reader = this.Reader
                     };
-                sourceGroupListFactory.groupIds = this.GroupIds;
-                sourceGroupListFactory.cancelToken = this.Token;
-                return (System.Collections.Generic.IEnumerator<SourceGroupList>)sourceGroupListFactory;
+                enumerator.groupIds = this.GroupIds;
+                enumerator.cancelToken = this.Token;
+                return enumerator;
             }
 
             [DebuggerHidden]

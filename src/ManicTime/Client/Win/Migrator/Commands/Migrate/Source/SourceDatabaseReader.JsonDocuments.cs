@@ -28,11 +28,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (var connection = OpenConnection(cancellationToken))
             {
                 string selectSql = "SELECT * FROM TimeSheet";
-                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql))
+                foreach (object[] row in connection.ExecuteQuery(selectSql))
                 {
                     // The first column holds the whole row as JSON; a null column converts to an
                     // empty string rather than throwing here.
-                    var newTimeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
+                    var newTimeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(row[0], null), JsonSettingsProvider.GetSettings());
                     yield return newTimeSheet;
                 }
 
@@ -46,10 +46,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (var connection = OpenConnection(cancellationToken))
             {
                 string selectSql = "SELECT * FROM TagShortcut";
-                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql))
+                foreach (object[] row in connection.ExecuteQuery(selectSql))
                 {
-                    var newActivity = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
-                    yield return newActivity;
+                    var shortcut = JsonConvert.DeserializeObject<SourceTagShortcut>(Convert.ToString(row[0], null), JsonSettingsProvider.GetSettings());
+                    yield return shortcut;
                 }
 
             }
@@ -61,16 +61,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (OperationScope.Begin("TagSourceDatabase.db", null))
             using (var connection = OpenConnection(cancellationToken))
             {
-                string selectSql1 = "SELECT * FROM TagSourceInstance";
-                foreach (object[] containHeaderValues in connection.ExecuteQuery(selectSql1))
+                string selectSql = "SELECT * FROM TagSourceInstance";
+                foreach (object[] row in connection.ExecuteQuery(selectSql))
                 {
                     // Column 0 is the JSON document, and column 4 holds the level text kept
                     // outside the JSON.
-                    SourceTagSourceInstanceDocument pp = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(containHeaderValues[0], null), JsonSettingsProvider.GetSettings());
+                    SourceTagSourceInstanceDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(Convert.ToString(row[0], null), JsonSettingsProvider.GetSettings());
                     // Applied after deserialization so the stored column value replaces whatever
                     // the JSON gave.
-                    pp.SetLevelString(Convert.ToString(containHeaderValues[4]));
-                    yield return pp;
+                    document.SetLevelString(Convert.ToString(row[4]));
+                    yield return document;
                 }
 
             }

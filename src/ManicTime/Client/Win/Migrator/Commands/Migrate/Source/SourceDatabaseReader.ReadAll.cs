@@ -40,14 +40,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // Column 0 holds the JSON body; TagSource and DocumentId are then taken from columns 1 and
                 // 2, overwriting whatever the JSON set. This relies on the column order of "SELECT
                 // *".
-                SourceTagSourceInstanceDocument documentCache = JsonConvert
+                SourceTagSourceInstanceDocument document = JsonConvert
                     .DeserializeObject<SourceTagSourceInstanceDocument>((string)fields[0]);
 
                 // Column 1 is converted to TagSourceType with ToEnum rather than a direct cast.
-                documentCache.TagSource = fields[1].ToEnum<TagSourceType>();
-                documentCache.DocumentId = (int)(long)fields[2];
+                document.TagSource = fields[1].ToEnum<TagSourceType>();
+                document.DocumentId = (int)(long)fields[2];
 
-                yield return documentCache;
+                yield return document;
             }
         }
 
@@ -67,13 +67,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             // still releases the underlying reader.
             while (cachedInstances.MoveNext())
             {
-                SourceTagSourceInstanceCacheDocument documentCache = JsonConvert
+                SourceTagSourceInstanceCacheDocument document = JsonConvert
                     .DeserializeObject<SourceTagSourceInstanceCacheDocument>((string)cachedInstances.Current[0]);
 
-                documentCache.TagSource = cachedInstances.Current[1].ToEnum<TagSourceType>();
-                documentCache.Id = (long)cachedInstances.Current[2];
+                document.TagSource = cachedInstances.Current[1].ToEnum<TagSourceType>();
+                document.Id = (long)cachedInstances.Current[2];
 
-                yield return documentCache;
+                yield return document;
             }
         }
 
