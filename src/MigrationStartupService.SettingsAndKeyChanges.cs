@@ -16,7 +16,7 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 
 internal partial class MigrationStartupService : IStartupService
 {
-    private void ApplyVersionSetting(ref DynamicSettings settings, CancellationToken cancellationToken)
+    private void ApplyUsersCountSetting(ref DynamicSettings settings, CancellationToken cancellationToken)
     {
         using (OperationScope.Begin("Adding user settings", null))
         {

@@ -192,7 +192,7 @@ internal partial class MigrationStartupService : IStartupService
             // sees the changes of those before it; changing the order can change what is saved.
             DynamicSettings dynamicSettings = new DynamicSettings();
             owner.MigrateServerSettings(this.Info, ref dynamicSettings, this.CancelToken);
-            owner.ApplyVersionSetting(ref dynamicSettings, this.CancelToken);
+            owner.ApplyUsersCountSetting(ref dynamicSettings, this.CancelToken);
             owner.ApplyTagShortcuts(ref dynamicSettings, this.CancelToken);
             owner.ApplyPinnedTags(ref dynamicSettings, this.CancelToken);
             // The combined settings are saved once, after all four steps have run.

@@ -1,5 +1,5 @@
 /// <summary>
-/// Holds two strings as a pair; the shown code assigns no meaning to either value.
+/// Holds two strings as a pair.
 /// </summary>
 internal class StringPair
 {
