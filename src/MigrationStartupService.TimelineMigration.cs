@@ -38,7 +38,7 @@ internal partial class MigrationStartupService : IStartupService
             var context = new MigrationContext();
             context.Arguments = arguments;
 
-            Logger.Info(StringTable.Get(20639) + timeline.TimelineKey.Name);
+            Logger.Info(StringTable.Get(20639) + timeline.Schema.Name);
 
             // A timeline with no activities returns null, so the caller gets no change log and no
             // entity keys.
@@ -73,7 +73,7 @@ internal partial class MigrationStartupService : IStartupService
 
             var oldChanges = BuildChanges(
                 sourceTimeline.GetSchemaName(),
-                timeline.TimelineKey,
+                timeline.Schema,
                 folderChangeIds,
                 groupChangeIds,
                 names,
@@ -135,7 +135,7 @@ internal partial class MigrationStartupService : IStartupService
                         {
                             var changeList = BuildChanges(
                                 sourceTimeline.GetSchemaName(),
-                                timeline.TimelineKey,
+                                timeline.Schema,
                                 activities,
                                 folderChangeIds,
                                 groupChangeIds,

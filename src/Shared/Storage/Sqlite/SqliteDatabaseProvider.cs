@@ -20,17 +20,17 @@ namespace Shared.Storage.Sqlite
     public class SqliteDatabaseProvider : ISqliteDatabaseProvider
     {
         private readonly SqliteDatabaseInfo info;
-        private readonly SqliteSqlDatabaseProvider databases;
+        private readonly SqliteSqlDatabaseProvider sqlDatabaseProvider;
 
-        public SqliteDatabaseProvider(SqliteDatabaseInfo info, SqliteSqlDatabaseProvider databases)
+        public SqliteDatabaseProvider(SqliteDatabaseInfo info, SqliteSqlDatabaseProvider sqlDatabaseProvider)
         {
             this.info = info;
-            this.databases = databases;
+            this.sqlDatabaseProvider = sqlDatabaseProvider;
         }
 
         public SqliteConnection GetConnection()
         {
-            return databases.GetConnection(info);
+            return sqlDatabaseProvider.GetConnection(info);
         }
     }
 }

@@ -6,20 +6,20 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 namespace Shared.Storage.Timelines
 {
     /// <summary>
-    /// A timeline's change log: Id is the change log's key, TimelineKey the schema that its
-    /// entities are written and keyed by.
+    /// A timeline's change log: Id is the change log's key, Schema the schema that its entities
+    /// are written and keyed by.
     /// </summary>
     public class Timeline
     {
-        public Timeline(string id, ChangeLogSchema timelineKey)
+        public Timeline(string id, ChangeLogSchema schema)
         {
             Id = id;
-            TimelineKey = timelineKey;
+            Schema = schema;
         }
 
         public string Id { get; }
 
-        public ChangeLogSchema TimelineKey { get; }
+        public ChangeLogSchema Schema { get; }
     }
 
     public interface ITimelineService

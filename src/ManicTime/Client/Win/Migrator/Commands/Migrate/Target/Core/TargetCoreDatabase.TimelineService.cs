@@ -67,7 +67,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 var timeline = new Timeline(Guid.NewGuid().ToString(), ChangeLogSchemas.Get(schemaName));
                 await _documentDatabase.CreateAsync(transaction,
-                    new SqlChangeLog(new ChangeLog(0, timeline.Id, viewTimelineKey, null, null, null, 0), timeline.TimelineKey).ToDto(),
+                    new SqlChangeLog(new ChangeLog(0, timeline.Id, viewTimelineKey, null, null, null, 0), timeline.Schema).ToDto(),
                     cancellationToken).ConfigureAwait(false);
                 await _databaseProvider.CreateTimelineTablesAsync(transaction, timeline.Id, cancellationToken).ConfigureAwait(false);
                 await transaction.ExecuteAsync("insert into MTSequence (Name, Value) values (@Name, @Value)",
