@@ -29,7 +29,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             object System.Collections.IEnumerator.Current
             {
                 [DebuggerHidden]
-                get => (object)this.current;
+                get => this.current;
             }
             public System.Threading.CancellationToken Token;
             public int ActivityId;
@@ -99,7 +99,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             // next line still makes Dispose close it.
                             this.state = -3;
                             this.cancelToken.ThrowIfCancellationRequested();
-                            string commandText = string.Concat(StringTable.Get(16972), string.Format(StringTable.Get(17348), (object)this.activityId));
+                            string commandText = string.Concat(StringTable.Get(16972), string.Format(StringTable.Get(17348), this.activityId));
                             this.openedResource = OperationScope.Begin(StringTable.Get(17070), null);
                             // Set after the resource is obtained so Dispose covers it from here
                             // on.
@@ -221,7 +221,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
             [DebuggerHidden]
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
-                (System.Collections.IEnumerator)((IEnumerable<SourceActivity>)this).GetEnumerator();
+                ((IEnumerable<SourceActivity>)this).GetEnumerator();
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             object System.Collections.IEnumerator.Current
             {
                 [DebuggerHidden]
-                get => (object)this.current;
+                get => this.current;
             }
             public System.Threading.CancellationToken Token;
             public int[] GroupIds;
@@ -307,7 +307,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             this.cancelToken.ThrowIfCancellationRequested();
                             // Both queries are built by joining the same group ids into the text.
                             // An empty id array yields an empty list inside the query text.
-                            string commandText1 = string.Concat(StringTable.Get(17665), string.Join<int>(StringTable.Get(21493), (IEnumerable<int>)this.groupIds), StringTable.Get(17567));
+                            string commandText1 = string.Concat(StringTable.Get(17665), string.Join<int>(StringTable.Get(21493), this.groupIds), StringTable.Get(17567));
                             IEnumerable<object[]> lookupRows = this.connection.ExecuteQuery(commandText1);
                             IEnumerable<Trio<int, int, int>> triples = Enumerable.Select(lookupRows, row => new Trio<int, int, int>(Convert.ToInt32(row[0]), Convert.ToInt32(row[1]), Convert.ToInt32(row[2])));
                             IEnumerable<IGrouping<int, Trio<int, int, int>>> groups = Enumerable.GroupBy(triples, triple => triple.First);
@@ -323,7 +323,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             // the row query, so a cancel during the lookup load avoids starting
                             // the second read.
                             this.cancelToken.ThrowIfCancellationRequested();
-                            string commandText2 = string.Concat(StringTable.Get(17149), string.Join<int>(StringTable.Get(21493), (IEnumerable<int>)this.groupIds), StringTable.Get(17567));
+                            string commandText2 = string.Concat(StringTable.Get(17149), string.Join<int>(StringTable.Get(21493), this.groupIds), StringTable.Get(17567));
                             this.rows = this.connection.ExecuteQuery(commandText2).GetEnumerator();
                             this.state = -5;
                             break;
@@ -386,7 +386,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             private void DisposeRows()
             {
                 this.state = -4;
-                System.IDisposable rows = (System.IDisposable)this.rows;
+                System.IDisposable rows = this.rows;
                 if (rows == null)
                     return;
                 rows.Dispose();
@@ -420,7 +420,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
             [DebuggerHidden]
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
-                (System.Collections.IEnumerator)((IEnumerable<SourceGroupList>)this).GetEnumerator();
+                ((IEnumerable<SourceGroupList>)this).GetEnumerator();
         }
 
         /// <summary>
@@ -477,7 +477,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             object System.Collections.IEnumerator.Current
             {
                 [DebuggerHidden]
-                get => (object)this.current;
+                get => this.current;
             }
             [DebuggerHidden]
             void System.Collections.IEnumerator.Reset() =>
@@ -510,12 +510,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     };
                 iterator.groupIds = this.GroupIds;
                 iterator.cancelToken = this.Token;
-                return (System.Collections.Generic.IEnumerator<SourceGroup>)iterator;
+                return iterator;
             }
 
             [DebuggerHidden]
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() =>
-                (System.Collections.IEnumerator)((IEnumerable<SourceGroup>)this).GetEnumerator();
+                ((IEnumerable<SourceGroup>)this).GetEnumerator();
         }
 
         internal sealed partial class DbGroupStatisticsEnumerator : System.Collections.Generic.IEnumerable<SourceDbGroupStatistics>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<SourceDbGroupStatistics>, System.IDisposable, System.Collections.IEnumerator
