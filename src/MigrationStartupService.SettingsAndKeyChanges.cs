@@ -43,8 +43,8 @@ internal partial class MigrationStartupService : IStartupService
             if (!sourceServers.Any())
                 return;
 
-            // Timelines are restored only when at least one server exists, because the empty case
-            // returns before this point.
+            // The primary server is set only when at least one server exists, because the empty
+            // case returns before this point.
             info.SetPrimaryServer(serverSettings.Item1);
 
             // This requires a server flagged as the computer server; First throws if there is

@@ -82,8 +82,8 @@ internal partial class MigrationStartupService : IStartupService
         this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase = tagCombinationListDatabase;
         this.auxiliaryService = auxiliaryService;
-        // The reader is built here rather than injected because it needs the source folder and
-        // working directory from this run's configuration.
+        // The reader is built here rather than injected because it needs the source database's
+        // path and password from this run's configuration.
         sourceDatabaseReader = new SourceDatabaseReader(configuration.SourceDatabasePath, configuration.DatabasePassword);
     }
 
